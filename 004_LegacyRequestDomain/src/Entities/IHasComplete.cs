@@ -1,0 +1,7 @@
+namespace Legacy.Request.Domain.Entities
+{
+    public interface IHasComplete
+    {
+        bool IsComplete { get; }
+    }
+}

@@ -1,0 +1,39 @@
+using System.Xml.Serialization;
+
+namespace UniversalQuery.Entities.StatementOfChangesInAccountNumber
+{
+    /// <summary>
+    /// Bound to the StatementOfChangesInAccountNumber root. All fields are raw strings, so dates
+    /// and insurance numbers arrive unparsed and unvalidated.
+    /// </summary>
+    [XmlRoot("StatementOfChangesInAccountNumber")]
+    public class Raw
+    {
+        [XmlAttribute("SchemeVersion")]
+        public string SchemeVersion { get; set; }
+
+        [XmlElement("ClaimMethod")]
+        public string ClaimMethod { get; set; }
+
+        [XmlElement("ClaimDate")]
+        public string ClaimDate { get; set; }
+
+        [XmlElement("DPTCOD")]
+        public string DPTCOD { get; set; }
+
+        [XmlElement("TDPTCOD")]
+        public string TDPTCOD { get; set; }
+
+        [XmlElement("NameLast_Claimer_Main")]
+        public string NameLast_Claimer_Main { get; set; }
+
+        [XmlElement("NameFirst_Claimer_Main")]
+        public string NameFirst_Claimer_Main { get; set; }
+
+        [XmlElement("Patronymic_Claimer_Main")]
+        public string Patronymic_Claimer_Main { get; set; }
+
+        [XmlElement("SNILS_Claimer_Main")]
+        public string SNILS_Claimer_Main { get; set; }
+    }
+}

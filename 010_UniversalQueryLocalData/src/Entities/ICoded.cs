@@ -1,0 +1,13 @@
+namespace UniversalQuery.LocalData.Entities
+{
+    /// <summary>
+    /// Объект, обладающий кодом.
+    /// </summary>
+    public interface ICoded : IEntity
+    {
+        /// <summary>
+        /// Получает код.
+        /// </summary>
+        string Code { get; }
+    }
+}
