@@ -60,14 +60,23 @@ namespace UniversalQuery.Framework
             string mutexId = string.Format("Global\\{{{0}}}", appGuid);
             bool createdNew;
 
-            // Grants everyone full control, so processes under other accounts can open the same
-            // mutex rather than fail with access denied.
-            var allowEveryoneRule = new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), MutexRights.FullControl, AccessControlType.Allow);
-            var securitySettings = new MutexSecurity();
-            securitySettings.AddAccessRule(allowEveryoneRule);
+            Mutex globalMutex;
+            if (OperatingSystem.IsWindows())
+            {
+                // Grants everyone full control, so processes under other accounts can open the same
+                // mutex rather than fail with access denied.
+                var allowEveryoneRule = new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), MutexRights.FullControl, AccessControlType.Allow);
+                var securitySettings = new MutexSecurity();
+                securitySettings.AddAccessRule(allowEveryoneRule);
+                globalMutex = MutexAcl.Create(false, mutexId, out createdNew, securitySettings);
+            }
+            else
+            {
+                globalMutex = new Mutex(false, mutexId, out createdNew);
+            }
 
             // Not initially owned; ownership is taken only through WaitOne below.
-            using (var mutex = new Mutex(false, mutexId, out createdNew, securitySettings))
+            using (var mutex = globalMutex)
             {
                 var hasHandle = false;
                 try

@@ -36,7 +36,7 @@ namespace UniversalQuery.Framework
 
         public static void Convert(Stream mailZip, IDictionary<String, Byte[]> files)
         {
-            var source = ZipHelper.Unzip(mailZip);
+            var source = new Dictionary<String, Func<Byte[]>>(ZipHelper.Unzip(mailZip), StringComparer.InvariantCultureIgnoreCase);
             // Keys ignore case, so two names that differ only in case collide and Add throws.
             var claimToConvert = new Dictionary<String, IDictionary<String, Func<Byte[]>>>(StringComparer.InvariantCultureIgnoreCase);
             var inputDBFFileAsIs = new Dictionary<String, Func<Byte[]>>(StringComparer.InvariantCultureIgnoreCase);

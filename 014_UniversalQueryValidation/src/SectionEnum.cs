@@ -133,5 +133,19 @@ namespace UniversalQuery.Validation
         [System.ComponentModel.DataAnnotations.Display(Description = "Проверка СНИЛС")]
         NotTrueSnils=64,
         #endregion
+
+        #region Имена, под которыми разделы указаны в вызовах (без Display: описание берется у основного имени)
+        None = Unknown,
+        Undefined = Unknown,
+        OK_21 = Delivery,
+        Archive = OpenZipFile,
+        File = OpenFile,
+        ListRegistryError = Missing_Required_Field,
+        ListRegistryFormat = NotSupported_Field,
+        StructError = NotTrueSnils,
+        Claimer_6111 = Section7111,
+        Claimer_6112 = Section7112,
+        Claimer_6113 = Section721,
+        #endregion
     }
 }

@@ -90,4 +90,58 @@ namespace JetBrains.Annotations
         /// <summary>Indicates that the marked parameter should be evaluated to not null value.</summary>
         IS_NOT_NULL = 3
     }
+
+    /// <summary>
+    ///     Indicates that the value of the marked element could never be <c>null</c>.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class NotNullAttribute : Attribute
+    {
+    }
+
+    /// <summary>
+    ///     Indicates that the value of the marked element could be <c>null</c> sometimes.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class CanBeNullAttribute : Attribute
+    {
+    }
+
+    /// <summary>
+    ///     Indicates that the items of the marked collection could never be <c>null</c>.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class ItemNotNullAttribute : Attribute
+    {
+    }
+
+    /// <summary>
+    ///     Indicates that the items of the marked collection could be <c>null</c>.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class ItemCanBeNullAttribute : Attribute
+    {
+    }
+
+    /// <summary>
+    ///     Indicates that the method is used to notify that some property value changed.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+    {
+    }
+
+    /// <summary>
+    ///     Indicates how the method, constructor or property uses the collection it is called on.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property)]
+    public sealed class CollectionAccessAttribute : Attribute
+    {
+        public CollectionAccessAttribute(CollectionAccessType collectionAccessType)
+        {
+            CollectionAccessType = collectionAccessType;
+        }
+
+        public CollectionAccessType CollectionAccessType { get; private set; }
+    }
 }
