@@ -9,14 +9,11 @@ using Legacy.ListRegistry;
 using MahApps.Metro.Controls;
 using NLog;
 using UniversalQuery.LocalData;
-using UniversalQuery.LocalData.CLDI;
-using UniversalQuery.LocalData.Linker;
-using UniversalQuery.LocalData.Location;
 using UniversalQuery.Validation;
 
 namespace Insurance {
 	public partial class MainWindow : MetroWindow, INotifyPropertyChanged {
-		[NotNull]
+		[JetBrains.Annotations.NotNull]
 		[SuppressMessage("Microsoft.Security", "CA2104:DoNotDeclareReadOnlyMutableReferenceTypes")]
 		private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 

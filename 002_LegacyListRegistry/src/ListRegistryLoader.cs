@@ -160,7 +160,7 @@ namespace Legacy.ListRegistry
 
 				string reraCode = UniversalQuery.LocalData.Entities.CLDI.ReRaItem.GetCode(filenameParams.RE, filenameParams.RA);
 				if (!db.Exists(reraCode)) {
-					_list.Add(SectionEnum.ListRegistryRecord, string.Format(IsNotFoundReRa, filenameParams.RE, filenameParams.RA));
+					_list.Add(SectionEnum.DBF_NOT_FOUND_ReRa, string.Format(IsNotFoundReRa, filenameParams.RE, filenameParams.RA));
 				}
 			}
 

@@ -45,7 +45,6 @@ namespace UniversalQuery.LocalData
                            Configuration =
                                {
                                    Delimiter = ";",
-                                   Encoding = Encoding.UTF8,
                                    Quote = '"'
                                }
                        };

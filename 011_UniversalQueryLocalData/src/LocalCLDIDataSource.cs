@@ -429,10 +429,12 @@ namespace UniversalQuery.LocalData
             using (StreamWriter writer = new StreamWriter(Path.Combine(folder, RegionFile))) {
                 CsvWriter csv = dataSource.CreateWriter(writer);
                 csv.WriteHeader<CLDIRegion>();
+                csv.NextRecord();
                 foreach (var region in regions) {
                     region.Code = int.Parse(region.Code).ToString();
                     region.Name = region.Name.Trim();
                     csv.WriteRecord(region);
+                    csv.NextRecord();
                 }
             }
         }
@@ -443,11 +445,13 @@ namespace UniversalQuery.LocalData
             using (StreamWriter writer = new StreamWriter(Path.Combine(folder, DistrictFile))) {
                 CsvWriter csv = dataSource.CreateWriter(writer);
                 csv.WriteHeader<CLDIDistrict>();
+                csv.NextRecord();
                 foreach (var district in districts) {
                     district.RegionCode = int.Parse(district.RegionCode).ToString();
                     district.Code = int.Parse(district.Code).ToString();
                     district.Name = district.Name.Trim();
                     csv.WriteRecord(district);
+                    csv.NextRecord();
                 }
             }
         }
@@ -458,6 +462,7 @@ namespace UniversalQuery.LocalData
             using (StreamWriter writer = new StreamWriter(Path.Combine(folder, RaionFile))) {
                 CsvWriter csv = dataSource.CreateWriter(writer);
                 csv.WriteHeader<CLDIRaion>();
+                csv.NextRecord();
                 foreach (var raion in raions) {
                     raion.RegionCode = int.Parse(raion.RegionCode).ToString();
                     // A missing district is written as an empty field, which ReadRaions reads back
@@ -466,6 +471,7 @@ namespace UniversalQuery.LocalData
                     raion.Code = int.Parse(raion.Code).ToString();
                     raion.Name = raion.Name.Trim();
                     csv.WriteRecord(raion);
+                    csv.NextRecord();
                 }
             }
         }

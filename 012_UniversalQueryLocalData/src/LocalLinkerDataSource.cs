@@ -68,7 +68,7 @@ namespace UniversalQuery.LocalData {
           try {
             m_appInformation = records.FirstOrDefault();
           }
-          catch (CsvReaderException ex) {
+          catch (CsvHelperException ex) {
             logger.Info(ex, "[Ignore]");
             // The cache stays empty, so the next call reads the file again.
             return null;
@@ -218,7 +218,9 @@ namespace UniversalQuery.LocalData {
         // The header comes first, then the single record, since the reader takes only the first
         // record.
         writer.WriteHeader<AppInformation>();
+        writer.NextRecord();
         writer.WriteRecord(entry);
+        writer.NextRecord();
       }
     }
 

@@ -7,7 +7,6 @@ using CsvHelper.Configuration;
 using JetBrains.Annotations;
 using NLog;
 using UniversalQuery.LocalData.Entities.CLDI;
-using UniversalQuery.LocalData.Infrastructure;
 
 namespace UniversalQuery.LocalData
 {

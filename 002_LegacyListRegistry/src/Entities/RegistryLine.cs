@@ -166,7 +166,7 @@ namespace Legacy.ListRegistry.Entities
 			// Only a warning. It also fires on equal dates, and when DATA_PENS is missing but
 			// BIRTHDAY is set.
 			if (DATA_PENS <= BIRTHDAY) {
-				list.Add(SectionEnum.ListRegistryWarning, string.Format(Strange_DATA_PENS_2_BIRTHDAY, no, DATA_PENS, BIRTHDAY));
+				list.Add(SectionEnum.StrangeValueInField, string.Format(Strange_DATA_PENS_2_BIRTHDAY, no, DATA_PENS, BIRTHDAY));
 			}
 		}
 

@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace Insurance {
+	/// <summary>
+	/// Точка входа: открывает главное окно (StartupUri).
+	/// </summary>
+	public partial class App : Application {
+	}
+}

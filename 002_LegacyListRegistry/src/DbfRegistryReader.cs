@@ -1,0 +1,67 @@
+#region  Using
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Legacy.ListRegistry.Entities;
+using NetTopologySuite.IO.Esri.Dbf;
+using UniversalQuery.Framework;
+using UniversalQuery.Validation;
+
+#endregion
+
+namespace Legacy.ListRegistry
+{
+	/// <summary>
+	/// Обработчик списка в формате DBF
+	/// </summary>
+	internal class DbfRegistryReader : RegistryReader
+	{
+		#region .Ctor
+
+		public DbfRegistryReader()
+			: base(RegexHelper.DbfList.ListRegexExtractor, "087-001.dbf")
+		{
+		}
+
+		#endregion
+
+		#region Methods
+
+		public override IEnumerable<RegistryLine> ParseItems(MemoryStream ms, MsgList list)
+		{
+			var items = new List<RegistryLine>();
+			try {
+				// The code page comes from the language driver byte; a file without one is read as
+				// DOS Cyrillic (cp866).
+				ms.Position = 29;
+				var encoding = ms.ReadByte() == 0 ? Encoding.GetEncoding(866) : null;
+				ms.Position = 0;
+				using (var reader = new DbfReader(ms, encoding)) {
+					for (var no = 1; no <= reader.RecordCount; no++) {
+						try {
+							bool deleted;
+							if (!reader.Read(out deleted)) {
+								break;
+							}
+
+							if (!deleted) {
+								items.Add(ToLine(no, reader.Fields.Select(f => new KeyValuePair<string, object>(f.Name, f.Value)), list));
+							}
+						} catch (Exception e) {
+							LineFailed(no, e, list);
+						}
+					}
+				}
+			} catch (Exception e) {
+				FileFailed(e, list);
+			}
+
+			return items;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,9 @@
+namespace UniversalQuery.LocalData.Entities
+{
+    /// <summary>
+    /// Сущность локальных данных.
+    /// </summary>
+    public interface IEntity
+    {
+    }
+}
