@@ -1,0 +1,108 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using NLog;
+using UniversalQuery.Drawing;
+using UniversalQuery.Framework;
+using Xunit;
+
+namespace Framework.Tests
+{
+    public class ImageHelperTests
+    {
+        private static byte[] Bytes(string head, int length = 24)
+        {
+            var bytes = Encoding.ASCII.GetBytes(head);
+            return bytes.Concat(new byte[length - bytes.Length]).ToArray();
+        }
+
+        [Fact]
+        public void KindsAreToldFromTheirBytes()
+        {
+            var single = Bytes("AT&TFORM\0\0\0\0DJVUINFO");
+            var multi = Bytes("AT&TFORM\0\0\0\0DJVMDIRM");
+            Assert.Equal(DjvuType.Single, ImageHelper.KindOfDjvu(single));
+            Assert.Equal(DjvuType.MultiPage, ImageHelper.KindOfDjvu(multi));
+            Assert.Equal(DjvuType.NotSupported, ImageHelper.KindOfDjvu(Bytes("AT&TFORM\0\0\0\0DJVIANTa")));
+            Assert.Equal("djvu", ImageHelper.FileType(multi));
+            Assert.Equal("bmp", ImageHelper.FileType(Bytes("BM")));
+            Assert.Equal("gif", ImageHelper.FileType(Bytes("GIF89a")));
+            Assert.Equal("png", ImageHelper.FileType(new byte[] { 137, 80, 78, 71, 13, 10 }));
+            Assert.Equal("tiff", ImageHelper.FileType(new byte[] { 77, 77, 42, 0 }));
+            var jpeg = new byte[] { 255, 216, 255, 225, 0, 0, 0, 0, 0, 0, 0, 0 };
+            Assert.Equal("jpg", ImageHelper.FileType(jpeg));
+            Assert.True(ImageHelper.IsJpegImage(jpeg));
+            Assert.Equal("bin", ImageHelper.FileType(Bytes("PK")));
+            Assert.Equal("bin", ImageHelper.FileType(new byte[] { 255 }));
+            Assert.False(ImageHelper.IsDjvu(Encoding.ASCII.GetBytes("AT&TFORM")));
+        }
+    }
+
+    public class DjvuHelperTests
+    {
+        private static void Run(string tool, params string[] args)
+        {
+            var start = new ProcessStartInfo(tool) { UseShellExecute = false };
+            foreach (var arg in args)
+                start.ArgumentList.Add(arg);
+            using (var process = Process.Start(start))
+            {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+        }
+
+        /// <summary>
+        /// A bundled DjVu of three small bitonal pages, each a different picture.
+        /// </summary>
+        private static byte[] ThreePages(string folder)
+        {
+            var pages = new string[3];
+            for (var i = 0; i < 3; i++)
+            {
+                var pbm = Path.Combine(folder, i + ".pbm");
+                File.WriteAllText(pbm, "P1\n8 " + (i + 2) + "\n" + string.Concat(Enumerable.Repeat("1 0 1 0 1 0 1 0\n", i + 2)));
+                pages[i] = Path.Combine(folder, i + ".djvu");
+                Run("cjb2", pbm, pages[i]);
+            }
+            var bundle = Path.Combine(folder, "all.djvu");
+            Run("djvm", new[] { "-c", bundle }.Concat(pages).ToArray());
+            return File.ReadAllBytes(bundle);
+        }
+
+        [Fact]
+        public void MultiPageSplitsIntoSinglePagesInOrder()
+        {
+            var folder = FileNameHelper.GetTempPathName();
+            Directory.CreateDirectory(folder);
+            var bundle = ThreePages(folder);
+            Assert.Equal(DjvuType.MultiPage, ImageHelper.KindOfDjvu(bundle));
+
+            Assert.True(ImageHelper.DjvuLib.TrySplitDjvu(bundle, out var info));
+
+            Assert.Equal(3, info.Pages.Count);
+            Assert.All(info.Pages, p => Assert.Equal(DjvuType.Single, ImageHelper.KindOfDjvu(p.Buffer)));
+            for (var i = 0; i < 3; i++)
+            {
+                File.WriteAllBytes(Path.Combine(folder, "out.djvu"), info.Pages[i].Buffer);
+                var size = new ProcessStartInfo("djvused") { UseShellExecute = false, RedirectStandardOutput = true };
+                size.ArgumentList.Add(Path.Combine(folder, "out.djvu"));
+                size.ArgumentList.Add("-e");
+                size.ArgumentList.Add("size");
+                using (var process = Process.Start(size))
+                    Assert.Equal("width=8 height=" + (i + 2), process.StandardOutput.ReadToEnd().Trim());
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void BadInputOrMissingToolsGiveFalse()
+        {
+            Assert.False(ImageHelper.DjvuLib.TrySplitDjvu(Encoding.ASCII.GetBytes("AT&TFORM broken"), out var info));
+            Assert.Null(info);
+            var unreachable = new DjvuHelper(LogManager.GetCurrentClassLogger(), "NoSuchSetting", "/no/such/folder");
+            Assert.False(unreachable.TrySplitDjvu(new byte[] { 1 }, out info));
+        }
+    }
+}
