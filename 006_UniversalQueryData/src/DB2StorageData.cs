@@ -696,7 +696,7 @@ IS_ADMIN=?, IS_HEAD=?, IS_TEAM_LEADER=?, IS_EMP=?, FNAME=?, LNAME=?, MNAME=?, PH
         {
             const string query =
 @"select 
-    nvl(u.ID, 0)
+    nvl(u.ID, 0) AS ID
     , CASE WHEN u.IS_ADMIN=1 THEN 1 ELSE nvl((select 1 from SYSUSER_ACCESS where ID = u.ID and T=ce.T and C=ce.C fetch first 1 rows only), 0) END AS Available
     ,ce.T AS NameType
     ,ce.C AS CodeType
@@ -1849,7 +1849,7 @@ from d
 where d.ORG=?";
             var param = new { ORG = id };
             using (var wd = _log.LogWatchDog(new { Query = query, Parameters = param }))
-                return -1 == cn.Execute(query, param, tn);
+                return !cn.Query(query, param, tn).Any();
 
         }
         
@@ -2480,11 +2480,11 @@ order by t.GU, t.SORT";
 
             if (division != null)
             {
-                return String.Format("( {0} IN (SELECT DISTINCT CODE FROM DIVISION_CHILDS WHERE P={1}) )", uCol, division.Value);
+                return String.Format("( {0} IN (SELECT DISTINCT CH FROM DIVISION_CHILDS WHERE P={1}) )", uCol, division.Value);
             }
             else
             {
-                return String.Format("( {0} IN (SELECT DISTINCT CODE FROM DIVISION_CHILDS WHERE P={1}) )", uCol, user.Division);
+                return String.Format("( {0} IN (SELECT DISTINCT CH FROM DIVISION_CHILDS WHERE P={1}) )", uCol, user.Division);
             }
         }
 
