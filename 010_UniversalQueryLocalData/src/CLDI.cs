@@ -8,6 +8,16 @@ namespace UniversalQuery.LocalData
 {
     public sealed class SchemeSource
     {
+        /// <summary>
+        /// TinyMapper maps only bound pairs: the three levels of the office tree.
+        /// </summary>
+        static SchemeSource()
+        {
+            TinyMapper.Bind<CLDIRegionData, CLDIRegion>();
+            TinyMapper.Bind<CLDIDistrictData, CLDIDistrict>();
+            TinyMapper.Bind<CLDIRaionData, CLDIRaion>();
+        }
+
         public CLDI CLDI { get; private set; }
 
         /// <summary>
