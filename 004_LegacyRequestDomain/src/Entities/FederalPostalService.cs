@@ -86,7 +86,7 @@ namespace Legacy.Request.Domain.Entities
             switch (propertyName)
             {
                 case "TypePension":
-                    if (TypePension == DeliveryTypePensionEnum.Unknown)
+                    if (TypePension == DeliveryTypePensionEnum.None)
                         return "Выбирите место доставки";
                     break;
                 // FullAddress starts as null, so a new object reports it as missing until it is

@@ -237,7 +237,7 @@ namespace Legacy.Request.Domain.Entities
 				var source = registry.Get<ILocalKLADRDataSource>();
 				// The postcode comes back through the out parameter, together with the parent
 				// entries of the given code.
-				select = source.GetAllParent(code, out outPostcode, KLADRWithReduction.Both);
+				select = source.GetAllParent(code, out outPostcode, KLADRWithReduction.OnlyName);
 			}
 			Postcode = outPostcode;
 			EntityList = select.ToList();
@@ -313,7 +313,7 @@ namespace Legacy.Request.Domain.Entities
 			{
 				Width = width;
 			};
-			return this;
+			return copy;
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;

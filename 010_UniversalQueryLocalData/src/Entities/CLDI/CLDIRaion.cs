@@ -22,7 +22,7 @@ namespace UniversalQuery.LocalData.Entities.CLDI
     /// <summary>
     /// Placeholder whose Code is the region code, not districtCode. region must not be null.
     /// </summary>
-    public static CLDIRaion GetNone(CLDIRegion region, string districtCode)
+    public static CLDIRaion GetNone(CLDIRegion region, string districtCode = null)
     {
       return new CLDIRaion { RegionCode = region.Code, DistrictCode = districtCode, Code = region.Code, Name = EmptyName };
     }

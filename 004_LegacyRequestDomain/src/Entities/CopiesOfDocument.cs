@@ -1,0 +1,9 @@
+namespace Legacy.Request.Domain.Entities
+{
+    /// <summary>
+    /// Копия документа
+    /// </summary>
+    public class CopiesOfDocument
+    {
+    }
+}
