@@ -62,7 +62,7 @@ namespace Data.Tests
                     Assert.True(builder.Inject(AppName.ListZip, source, target, new[] { "location.csv" }));
                     Assert.True(Db.UpdateFile(AppName.ListZip, target));
                     var entries = File.ReadAllBytes(target).Unzip();
-                    Assert.Equal(new[] { "list\\insurance.dll", "list\\storage\\app.csv", "list\\storage\\cldi_district.csv", "list\\storage\\cldi_raion.csv", "list\\storage\\cldi_region.csv" },
+                    Assert.Equal(new[] { "list\\insurance.dll", "list\\storage\\app.csv", "list\\storage\\cldi_district.csv", "list\\storage\\cldi_raion.csv", "list\\storage\\cldi_region.csv", "list\\storage\\kladr.csv" },
                         entries.Keys.OrderBy(k => k, StringComparer.Ordinal));
                     Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "app.csv")), entries["list\\storage\\app.csv"]());
 
