@@ -50,7 +50,7 @@ namespace Legacy.Request
                     }
 
                 RouteEnter(p => p.model.RegistrationNo, null);//Рег.Номер
-                Enter(SectionEnum.p_101000);//Claim, Claim_Organization
+                Enter(SectionEnum.Block1);//Claim, Claim_Organization
                     // RegistrationNo is dereferenced without a null check and must be set.
                     stringValue = model.RegistrationNo.Code;
                     if (IsValid(stringValue))
@@ -60,7 +60,7 @@ namespace Legacy.Request
                         IsValidEnd();
                     }
 
-            Enter(SectionEnum.p_102000);//Claim, Claim_PensionOrganization
+            Enter(SectionEnum.Block2);//Claim, Claim_PensionOrganization
                     RouteEnter(p => p.model.CLDIVision, null);
                     RouteEnter(p=>p.model.CLDIVision.SelectedRegion, null);
                     // CLDIVision, SelectedRegion and SelectedRaion are dereferenced without null
@@ -94,7 +94,7 @@ namespace Legacy.Request
                             if (model.MainPerson.SelectedClaimType.Name == ClaimType.Self)
                                 result.ClaimType = ClaimType.Self;// Сам
 
-            Enter(SectionEnum.p_10400);
+            Enter(SectionEnum.Block4);
                                 result.Citizenship_Claimer_Type = RequestModelCheckerConst.CitizenshipType_IsCitizen;//гражданство
                                 // Non-citizens get only the citizenship type. Citizenship names
                                 // are read only for citizens.
@@ -131,7 +131,7 @@ namespace Legacy.Request
                                     }
                                 }
 
-            Enter(SectionEnum.p_10300);
+            Enter(SectionEnum.Block3);
                             RouteEnter(p => p.model.MainPerson.ThePerson, null);
                             RouteEnter(p=>p.model.MainPerson.ThePerson.LastName, null);
                             stringValue = model.MainPerson.ThePerson.LastName;
@@ -193,7 +193,7 @@ namespace Legacy.Request
                                 }
                             }
 
-            Enter(SectionEnum.p_10800);
+            Enter(SectionEnum.Block8);
                                 EnterAddress enterAddress = model.MainPerson.AddressOfBirth;
                                 RouteEnter(p => p.model.MainPerson.AddressOfBirth, null);
                                 // Without a country, the whole birth-address section is skipped.
@@ -328,7 +328,7 @@ namespace Legacy.Request
                                     }
                                 }
 
-            Enter(SectionEnum.p_10500);
+            Enter(SectionEnum.Block5);
                                 // Permanent residence has no presence flag and is always
                                 // processed. AddressOfResidence and AddressOfPermanentResidence
                                 // must therefore be non-null.
@@ -855,7 +855,7 @@ namespace Legacy.Request
             }
 
             //теперь по документам
-            Enter(SectionEnum.p_10700);
+            Enter(SectionEnum.Block7);
                 RouteEnter(p=>p.model.MainPerson.MainDocument.DocType, null);
                 var documentEntity = model.MainPerson.MainDocument.DocType;
                 // A null document type skips the whole identity-document section.
@@ -879,7 +879,7 @@ namespace Legacy.Request
                     }
                 }
 
-            Enter(SectionEnum.p_10600);
+            Enter(SectionEnum.Block6);
                     RouteEnter(p=>p.model.MainPerson.PhoneNumber, null);
                     stringValue = model.MainPerson.PhoneNumber;
                     // Phone and e-mail are optional. They are checked only for being non-empty,
@@ -898,7 +898,7 @@ namespace Legacy.Request
                         IsValidEnd();
                     }
 
-            Enter(SectionEnum.p_10900);
+            Enter(SectionEnum.Block9);
                 RouteEnter(p=>p.model.MainPerson.IsWorker, null);
                 // The flag is written with a default first, so the field is present whichever
                 // value the model holds.
@@ -907,17 +907,17 @@ namespace Legacy.Request
                     result.QualifyingInformation_Claimer = RequestModelCheckerConst.IsWorker;
 
 
-            Enter(SectionEnum.p_111000);
+            Enter(SectionEnum.Block11);
                             RouteEnter(p=>p.model.MainPerson.PensionKindGranting, null);
                             // The whole flag combination is stored as one int. Several selected
                             // pension kinds therefore end up in a single number.
                             result.PensionKind_Granting = (int)model.MainPerson.PensionKindGranting;//вид пенсии
 
                             // PensionKindGranting is tested as a set of flags. This holds for any
-                            // combination that includes PensionOfOrganizationLabor.
+                            // combination that includes По_старости_как_дальневосточник.
                             // ConsiderAsPartOfPension is written only then, and is absent
                             // otherwise.
-                            if ((model.MainPerson.PensionKindGranting & PensionKindGrantingEntity.PensionOfOrganizationLabor) == PensionKindGrantingEntity.PensionOfOrganizationLabor)
+                            if ((model.MainPerson.PensionKindGranting & PensionKindGrantingEnum.По_старости_как_дальневосточник) == PensionKindGrantingEnum.По_старости_как_дальневосточник)
                             {
                                 result.ConsiderAsPartOfPension = RequestModelCheckerConst.IsntConsider;//засчитывается ли
                                 if (model.MainPerson.ConsiderAsPartOfPension)
@@ -925,16 +925,16 @@ namespace Legacy.Request
 
                             }
 
-                            // This needs both the PensionOfFormerlyRepressed bit and a selection.
+                            // This needs both the По_инвалидности_военнослужащего_или_члена_его_семьи bit and a selection.
                             // If the bit is set and nothing is selected, Pension_Granting stays
                             // unset.
-                            if ((model.MainPerson.PensionKindGranting & PensionKindGrantingEntity.PensionOfFormerlyRepressed) == PensionKindGrantingEntity.PensionOfFormerlyRepressed
+                            if ((model.MainPerson.PensionKindGranting & PensionKindGrantingEnum.По_инвалидности_военнослужащего_или_члена_его_семьи) == PensionKindGrantingEnum.По_инвалидности_военнослужащего_или_члена_его_семьи
                                 && model.MainPerson.SelectedPensionGranting != null)
                             {
                                 result.Pension_Granting = model.MainPerson.SelectedPensionGranting.Name;//вид пенсии
                             }
 
-            Enter(SectionEnum.p_112000);
+            Enter(SectionEnum.Block12);
                 RouteEnter(p=>p.model.MainPerson.WasPensionGrantingOld, null);
                 // Written with a default first, so Pension_Granting_Old is always present.
                 result.Pension_Granting_Old = RequestModelCheckerConst.WasntPension;//ранее вид пенсии «Пенсия по инвалидности вследствие профессионального заболевания» был назначен
@@ -954,7 +954,7 @@ namespace Legacy.Request
                 if (model.MainPerson.PleasePensionFSDRecalculate)
                     result.Pension_FSD_Recalculate = RequestModelCheckerConst.Enable;
 
-            Enter(SectionEnum.p_110000);
+            Enter(SectionEnum.Block10);
                 RouteEnter(p=>p.model.MainPerson.ThereAreDependents, null);
                 result.Dependents_Claimer_Status = RequestModelCheckerConst.No;
                 // With dependants flagged but none selected, only the Yes status is written, with

@@ -1,7 +1,6 @@
 using Legacy.Request.Domain.Entities;
 using System.Collections.Generic;
 using UniversalQuery.Validation;
-using UQDateTime = UniversalQuery.Framework.UQDateTime;
 namespace Legacy.Request
 {
     /// <summary>
@@ -19,7 +18,7 @@ namespace Legacy.Request
             if (loadImages == LoadImagesEnum.WithoutImagesAndDocument)
                 return;
 
-            Enter(SectionEnum.ImagenesYDocumentos);
+            Enter(SectionEnum.ScanFiles);
             RouteEnter<ModelToRawCheckerWrapper>(p => p.model.DocumentCollection.ImagesCollection, null);
             IEnumerable<RequiredDocument> required = DocumentChecker.Instance.Check(model);
             ContainsDocumentImage(required);

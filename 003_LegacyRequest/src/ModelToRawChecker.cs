@@ -1,3 +1,6 @@
+using System;
+using System.Linq.Expressions;
+
 namespace Legacy.Request
 {
 	internal sealed partial class ModelToRawChecker : RequestModelChecker
@@ -11,6 +14,14 @@ namespace Legacy.Request
 		}
 		public ModelToRawChecker(UniversalQuery.Validation.MsgList list) : base(list)
 		{
+		}
+
+		/// <summary>
+		/// The routes of this checker all start at its wrapper.
+		/// </summary>
+		private void RouteEnter(Expression<Func<ModelToRawCheckerWrapper, object>> expressionName, Expression<Func<ModelToRawCheckerWrapper, object>> expressionCode = null)
+		{
+			RouteEnter<ModelToRawCheckerWrapper>(expressionName, expressionCode);
 		}
 	}
 }

@@ -83,7 +83,7 @@ namespace Legacy.Request
             }
 
             // Куда обращается заявитель
-            Enter(SectionEnum.Application_2x);
+            Enter(SectionEnum.Section2);
             {
                 // ГУ-УПФР
                 value = data.DPTCOD;
@@ -112,7 +112,7 @@ namespace Legacy.Request
             #endregion
 
             #region Заявление о назначении страховой пенсии по старости
-            Enter(SectionEnum.ClaimForFixPay_3x);
+            Enter(SectionEnum.Section3);
             //-----------------------
             {
                 // Данное заявления заявитель подает (представитель, самостоятельно)
@@ -128,7 +128,7 @@ namespace Legacy.Request
             #endregion
 
             #region Сведения о гражданстве
-            Enter(SectionEnum.Citizenship_4x);
+            Enter(SectionEnum.Section4);
             //-----------------------
             {
                 // Гражданин
@@ -181,7 +181,7 @@ namespace Legacy.Request
             #endregion
 
             #region Сведения о заявителе - Сведения о физическом лице из паспорта
-            Enter(SectionEnum.Claimer_5x);
+            Enter(SectionEnum.Section5);
             //-----------------------
             {
                 // Фамилия, Имя, Отчество, Пол, Дата рождения, Дата выхода на пенсию
@@ -261,7 +261,7 @@ namespace Legacy.Request
             #endregion
 
             #region 6.1.2.1. Рождения
-            Enter(SectionEnum.AddressOfBirth_6x);
+            Enter(SectionEnum.Section6);
             //-----------------------
             {
                 // ОКСМ
@@ -327,7 +327,7 @@ namespace Legacy.Request
                             // Если это РФ
                             if (intValue == RequestModelCheckerConst.TypeEnterAddress_KLADR)
                             {
-                                Enter(SectionEnum.Claimer_6121);
+                                Enter(SectionEnum.Section611);
                                 // KLADR entry marks the address as not manual and reads no further
                                 // fields here.
                                 address.IsManually.Value = false;
@@ -337,7 +337,7 @@ namespace Legacy.Request
                             }
                             else if (intValue == RequestModelCheckerConst.TypeEnterAddress_LocalAddress)
                             {
-                                Enter(SectionEnum.Claimer_6122);
+                                Enter(SectionEnum.Section612);
                                 // Local entry marks the address as manual and fills in the
                                 // free-text parts below.
                                 address.IsManually.Value = true;
@@ -400,7 +400,7 @@ namespace Legacy.Request
                             }
                             else if (intValue == RequestModelCheckerConst.TypeEnterAddress_Foreign)
                             {
-                                Enter(SectionEnum.Claimer_6123);
+                                Enter(SectionEnum.Section613);
 
                                 // Foreign birth addresses keep a single free-text line.
                                 value = data.PlaceBirth_Claimer_Rus;
@@ -416,7 +416,7 @@ namespace Legacy.Request
             #endregion
 
             #region 6.1.2.2. Регистрации по месту жительства
-            Enter(SectionEnum.AddressOfResidence_7x);
+            Enter(SectionEnum.Section7);
             //-----------------------
             {
                 // Типы вводов улиц и домов
@@ -1096,7 +1096,7 @@ namespace Legacy.Request
             #region Сведения из личных документов заявителя
             //-----------------------
 
-            Enter(SectionEnum.LegalDocuments_Undefined);
+            Enter(SectionEnum.Section8);
             {
                 // Документ, удостоверяющий личность
                 {

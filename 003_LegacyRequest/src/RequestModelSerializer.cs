@@ -134,7 +134,7 @@ namespace Legacy.Request
 			}
 			var folderName = snilsMatch.Groups["snils"].Value;
 			foreach (var file in directoryFiles) {
-				var entryFileName = Path.Combine(folderName, Path.GetFileName(file));
+				var entryFileName = folderName + "\\" + Path.GetFileName(file);
 				files.Add(entryFileName, File.ReadAllBytes(file));
 			}
 			return files;
@@ -188,7 +188,7 @@ namespace Legacy.Request
 			if (!_folderExists) {
 				return entryFileName;
 			}
-			return Path.Combine(_folderName, entryFileName);
+			return _folderName + "\\" + entryFileName;
 		}
 
 		private void DeserializeInternal(string requestModelFileName, IDictionary<string, byte[]> files, out RequestModel model, LoadImagesEnum loadImages)
@@ -203,7 +203,7 @@ namespace Legacy.Request
 			}
 			_folderName = m.Groups["snils"].Value;
 			// The entries count as nested only when some key starts with the snils folder plus a
-			// backslash, which is the form PackFromXml builds with Path.Combine. All later lookups
+			// backslash, which is the form PackFromXml builds. All later lookups
 			// then carry that prefix.
 			_folderExists = files.Any(p => p.Key.StartsWith(_folderName + "\\"));
 			var entryFileName = GetEntryFileName(lowerfileName + ".xml");
@@ -263,7 +263,7 @@ namespace Legacy.Request
 			// must all be removed first.
 			foreach (var fileName in files.Keys) {
 				var message = string.Format(FindFileIsAttachedToReques, fileName);
-				_list.Add(SectionEnum.Archive, message, MsgType.Warning);
+				_list.Add(SectionEnum.Archive, message, MsgType.Warn);
 			}
 			checker.EndCheckContainsDocumentImages(model, loadImages);
 		}
@@ -473,7 +473,7 @@ namespace Legacy.Request
 				int counter = 1;
 				// Only a multi-page DjVu is split, and only on request. A failed split adds a
 				// message and writes the image whole.
-				if (ImageHelper.KindOfDjvu(img) == DjvuType.Document
+				if (ImageHelper.KindOfDjvu(img) == DjvuType.MultiPage
 					&& split) {
 					DjvuHelper.DjvuInfo info;
 					if (djvGen.TrySplitDjvu(img, out info)) {
@@ -489,7 +489,7 @@ namespace Legacy.Request
 						djvuIsSplited = true;
 					}
 					else {
-						_list.Add(SectionEnum.Document, string.Format("Не удалось разобрать файл: {0}", document.Mask), (MsgType)3);
+						_list.Add(SectionEnum.ScanFiles, string.Format("Не удалось разобрать файл: {0}", document.Mask), (MsgType)3);
 					}
 				}
 				if (!djvuIsSplited) {
@@ -505,7 +505,7 @@ namespace Legacy.Request
 				int counter = 0;
 				foreach (var attachment in document.ImageCollection) {
 					counter++;
-					var name = string.Format(fileName, no, counter, ImageHelper.FileType(attachment.Image));
+					var name = string.Format(document.Mask + "-{0}_{1}.{2}", no, counter, ImageHelper.FileType(attachment.Image));
 					filesDictionary.Add(name, attachment.Image);
 					var xfile = new XElement("File");
 					xname = new XElement("Name", name);

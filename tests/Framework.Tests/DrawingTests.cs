@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using NLog;
 using UniversalQuery.Drawing;
+using Tests.Shared;
 using UniversalQuery.Framework;
 using Xunit;
 
@@ -41,42 +42,11 @@ namespace Framework.Tests
 
     public class DjvuHelperTests
     {
-        private static void Run(string tool, params string[] args)
-        {
-            var start = new ProcessStartInfo(tool) { UseShellExecute = false };
-            foreach (var arg in args)
-                start.ArgumentList.Add(arg);
-            using (var process = Process.Start(start))
-            {
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-            }
-        }
-
-        /// <summary>
-        /// A bundled DjVu of three small bitonal pages, each a different picture.
-        /// </summary>
-        private static byte[] ThreePages(string folder)
-        {
-            var pages = new string[3];
-            for (var i = 0; i < 3; i++)
-            {
-                var pbm = Path.Combine(folder, i + ".pbm");
-                File.WriteAllText(pbm, "P1\n8 " + (i + 2) + "\n" + string.Concat(Enumerable.Repeat("1 0 1 0 1 0 1 0\n", i + 2)));
-                pages[i] = Path.Combine(folder, i + ".djvu");
-                Run("cjb2", pbm, pages[i]);
-            }
-            var bundle = Path.Combine(folder, "all.djvu");
-            Run("djvm", new[] { "-c", bundle }.Concat(pages).ToArray());
-            return File.ReadAllBytes(bundle);
-        }
-
         [Fact]
         public void MultiPageSplitsIntoSinglePagesInOrder()
         {
             var folder = FileNameHelper.GetTempPathName();
-            Directory.CreateDirectory(folder);
-            var bundle = ThreePages(folder);
+            var bundle = DjvuSample.Bundle(folder, 3);
             Assert.Equal(DjvuType.MultiPage, ImageHelper.KindOfDjvu(bundle));
 
             Assert.True(ImageHelper.DjvuLib.TrySplitDjvu(bundle, out var info));

@@ -5,7 +5,6 @@ using System.Linq;
 using Legacy.Request.Domain;
 using Legacy.Request.Domain.Entities;
 using Legacy.Request.Storage.Entities;
-using Legacy.Request.Storage.Repositories;
 using JetBrains.Annotations;
 
 namespace Legacy.Request.Entities
@@ -43,7 +42,7 @@ namespace Legacy.Request.Entities
             var docTypes = DocumentChecker.Instance.GetDocuments(_selected, _extradite, _simplified);
             // This fills the required list whatever Show flag is set.
             Rebuild(docTypes);
-            var passportType = _docTypeSet.FirstOrDefault(p => p.Code == Document.PassportCode);
+            var passportType = _docTypeSet.FirstOrDefault(p => p.Code == ScanDocumentType.PassportCode);
             if (passportType != null)
                 _docType = passportType;
         }
