@@ -30,36 +30,29 @@ namespace Legacy.ListRegistry
 
 		#region Methods
 
-		public override IEnumerable<RegistryLine> ParseItems(MemoryStream ms, MsgList list)
+		protected override void ReadItems(MemoryStream ms, MsgList list, List<RegistryLine> items)
 		{
-			var items = new List<RegistryLine>();
-			try {
-				// The code page comes from the language driver byte; a file without one is read as
-				// DOS Cyrillic (cp866).
-				ms.Position = 29;
-				var encoding = ms.ReadByte() == 0 ? Encoding.GetEncoding(866) : null;
-				ms.Position = 0;
-				using (var reader = new DbfReader(ms, encoding)) {
-					for (var no = 1; no <= reader.RecordCount; no++) {
-						try {
-							bool deleted;
-							if (!reader.Read(out deleted)) {
-								break;
-							}
-
-							if (!deleted) {
-								items.Add(ToLine(no, reader.Fields.Select(f => new KeyValuePair<string, object>(f.Name, f.Value)), list));
-							}
-						} catch (Exception e) {
-							LineFailed(no, e, list);
+			// The code page comes from the language driver byte; a file without one is read as
+			// DOS Cyrillic (cp866).
+			ms.Position = 29;
+			var encoding = ms.ReadByte() == 0 ? Encoding.GetEncoding(866) : null;
+			ms.Position = 0;
+			using (var reader = new DbfReader(ms, encoding)) {
+				for (var no = 1; no <= reader.RecordCount; no++) {
+					try {
+						bool deleted;
+						if (!reader.Read(out deleted)) {
+							break;
 						}
+
+						if (!deleted) {
+							items.Add(ToLine(no, reader.Fields.Select(f => new KeyValuePair<string, object>(f.Name, f.Value)), list));
+						}
+					} catch (Exception e) {
+						LineFailed(no, e, list);
 					}
 				}
-			} catch (Exception e) {
-				FileFailed(e, list);
 			}
-
-			return items;
 		}
 
 		#endregion

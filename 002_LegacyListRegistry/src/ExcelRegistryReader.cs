@@ -29,37 +29,30 @@ namespace Legacy.ListRegistry
 
 		#region Methods
 
-		public override IEnumerable<RegistryLine> ParseItems(MemoryStream ms, MsgList list)
+		protected override void ReadItems(MemoryStream ms, MsgList list, List<RegistryLine> items)
 		{
-			var items = new List<RegistryLine>();
-			try {
-				using (var reader = ExcelReaderFactory.CreateReader(ms)) {
-					if (!reader.Read()) {
-						return items;
-					}
+			using (var reader = ExcelReaderFactory.CreateReader(ms)) {
+				if (!reader.Read()) {
+					return;
+				}
 
-					var columns = Enumerable.Range(0, reader.FieldCount).Select(i => Convert.ToString(reader.GetValue(i))).ToArray();
-					for (var no = 1; reader.Read(); no++) {
-						try {
-							var values = Enumerable.Range(0, Math.Min(columns.Length, reader.FieldCount))
-							                       .Select(i => new KeyValuePair<string, object>(columns[i], reader.GetValue(i)))
-							                       .ToArray();
-							// Empty rows are skipped but keep their number.
-							if (values.All(v => v.Value == null || string.IsNullOrWhiteSpace(v.Value.ToString()))) {
-								continue;
-							}
-
-							items.Add(ToLine(no, values, list));
-						} catch (Exception e) {
-							LineFailed(no, e, list);
+				var columns = Enumerable.Range(0, reader.FieldCount).Select(i => Convert.ToString(reader.GetValue(i))).ToArray();
+				for (var no = 1; reader.Read(); no++) {
+					try {
+						var values = Enumerable.Range(0, Math.Min(columns.Length, reader.FieldCount))
+						                       .Select(i => new KeyValuePair<string, object>(columns[i], reader.GetValue(i)))
+						                       .ToArray();
+						// Empty rows are skipped but keep their number.
+						if (values.All(v => v.Value == null || string.IsNullOrWhiteSpace(v.Value.ToString()))) {
+							continue;
 						}
+
+						items.Add(ToLine(no, values, list));
+					} catch (Exception e) {
+						LineFailed(no, e, list);
 					}
 				}
-			} catch (Exception e) {
-				FileFailed(e, list);
 			}
-
-			return items;
 		}
 
 		#endregion

@@ -75,7 +75,23 @@ namespace Legacy.ListRegistry
 			return _fileNameSample;
 		}
 
-		public abstract IEnumerable<RegistryLine> ParseItems(MemoryStream ms, MsgList list);
+		/// <summary>
+		/// Every row read is returned; an unreadable file ends the reading with a message.
+		/// </summary>
+		public IEnumerable<RegistryLine> ParseItems(MemoryStream ms, MsgList list)
+		{
+			var items = new List<RegistryLine>();
+			try {
+				ReadItems(ms, list, items);
+			} catch (Exception e) {
+				Log.Error(e, "Failed to read list file");
+				list.Add(SectionEnum.File, string.Format(IsNotReadFile, e.Message));
+			}
+
+			return items;
+		}
+
+		protected abstract void ReadItems(MemoryStream ms, MsgList list, List<RegistryLine> items);
 
 		/// <summary>
 		/// Заполняет строку реестра из значений колонок и проверяет ее
@@ -99,12 +115,6 @@ namespace Legacy.ListRegistry
 		{
 			Log.Error(e, "Failed to read line {0}", no);
 			list.Add(SectionEnum.DBF_Failed2Line, string.Format(IsNotReadLine, no, e.Message));
-		}
-
-		protected static void FileFailed(Exception e, MsgList list)
-		{
-			Log.Error(e, "Failed to read list file");
-			list.Add(SectionEnum.File, string.Format(IsNotReadFile, e.Message));
 		}
 
 		private static string ToText(string name, object value)
