@@ -25,6 +25,14 @@ namespace UniversalQuery.LocalData
     private static readonly object m_lock = new object();
     private static volatile Dictionary<string, KladrItem> m_items;
 
+    /// <summary>
+    /// Resolving the data folder throws when it is missing.
+    /// </summary>
+    private static string KladrPath
+    {
+      get { return Path.Combine(LocalDataSourceRegistry.DataSourceDirectory, KladrFile); }
+    }
+
     private readonly LocalDataSourceRegistry _owner;
     private readonly Logger _log;
     private bool _disposed;
@@ -37,7 +45,7 @@ namespace UniversalQuery.LocalData
 
     public void Initialize()
     {
-      if (!File.Exists(Path.Combine(LocalDataSourceRegistry.DataSourceDirectory, KladrFile)))
+      if (!File.Exists(KladrPath))
         throw new ApplicationException("Failed to create 'LocalKLADRDataSource'");
     }
 
@@ -49,7 +57,7 @@ namespace UniversalQuery.LocalData
       TryDisposed();
       try
       {
-        return File.Exists(Path.Combine(LocalDataSourceRegistry.DataSourceDirectory, KladrFile));
+        return File.Exists(KladrPath);
       }
       catch (Exception)
       {
@@ -177,7 +185,7 @@ namespace UniversalQuery.LocalData
           return m_items;
 
         var items = new Dictionary<string, KladrItem>();
-        using (var sr = new StreamReader(Path.Combine(LocalDataSourceRegistry.DataSourceDirectory, KladrFile)))
+        using (var sr = new StreamReader(KladrPath))
         {
           foreach (var item in CsvDataSourceBuilder.Instance.CreateReader(sr).GetRecords<KladrItem>())
           {

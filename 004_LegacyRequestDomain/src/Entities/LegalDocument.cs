@@ -103,19 +103,25 @@ namespace Legacy.Request.Domain.Entities
             switch (propertyName)
             {
                 case "Series":
+                    return IsRequired(Series);
                 case "Number":
+                    return IsRequired(Number);
                 case "IssuedBy":
-                    var value = (string)GetType().GetProperty(propertyName).GetValue(this);
-                    if (string.IsNullOrWhiteSpace(value))
-                        return "Поле обязательно для заполнения";
-                    if (value.Length > 255)
-                        return "Максимальная длина 255";
-                    break;
+                    return IsRequired(IssuedBy);
                 case "IssueDate":
                     if (IssueDate < Consts.MinDate || IssueDate > Consts.MaxDate)
                         return string.Format("Дата выдачи должна быть в диапазоне от {0} до {1}", Consts.MinDate.ToString(Format.DateFormat), Consts.MaxDate.ToString(Format.DateFormat));
                     break;
             }
+            return null;
+        }
+
+        private static string IsRequired(string value)
+        {
+            if (string.IsNullOrWhiteSpace(value))
+                return "Поле обязательно для заполнения";
+            if (value.Length > 255)
+                return "Максимальная длина 255";
             return null;
         }
     }
