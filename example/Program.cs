@@ -20,7 +20,7 @@ namespace Example
             }
 
             RequestModel model;
-            MsgList messages = RequestModelSerializer.Instance.TryDeserialize(args[0], out model);
+            MsgList messages = RequestModelSerializer.Instance.TryDeserialize(Path.GetFullPath(args[0]), out model);
             Console.WriteLine("{0}: {1} {2}, SNILS {3}", Path.GetFileName(args[0]), model.MainPerson.ThePerson.LastName,
                 model.MainPerson.ThePerson.FirstName, model.MainPerson.SnilsNumbers);
             Print("Load", messages);

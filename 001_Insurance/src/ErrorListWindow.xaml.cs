@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Text;
 using System.Windows;
 using Legacy.ListRegistry;
 using MahApps.Metro.Controls;
@@ -50,7 +52,9 @@ namespace Insurance {
 				}
 			};
 			m_instance = window;
-			window.Browser.NavigateToString(log.Sort().GetHtml(ListRegistryCheckerConst.ClaimMethodName, Path.GetFileName(fileName)));
+			// The page declares charset=utf-16: the browser gets UTF-16 bytes behind their byte-order mark.
+			var html = log.Sort().GetHtml(ListRegistryCheckerConst.ClaimMethodName, Path.GetFileName(fileName));
+			window.Browser.NavigateToStream(new MemoryStream(Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes(html)).ToArray()));
 			window.Show();
 		}
 	}

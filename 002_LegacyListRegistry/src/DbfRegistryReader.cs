@@ -36,9 +36,13 @@ namespace Legacy.ListRegistry
 			// DOS Cyrillic (cp866).
 			ms.Position = 29;
 			var encoding = ms.ReadByte() == 0 ? Encoding.GetEncoding(866) : null;
+			ms.Position = 8;
+			var headerSize = ms.ReadByte() | ms.ReadByte() << 8;
 			ms.Position = 0;
 			using (var reader = new DbfReader(ms, encoding)) {
-				for (var no = 1; no <= reader.RecordCount; no++) {
+				// A cut file holds fewer records than its header promises: only those are read.
+				var held = (int)Math.Min(reader.RecordCount, (ms.Length - headerSize) / reader.RecordSize);
+				for (var no = 1; no <= held; no++) {
 					try {
 						bool deleted;
 						if (!reader.Read(out deleted)) {
@@ -51,6 +55,10 @@ namespace Legacy.ListRegistry
 					} catch (Exception e) {
 						LineFailed(no, e, list);
 					}
+				}
+
+				if (held < reader.RecordCount) {
+					throw new EndOfStreamException(string.Format("файл обрывается после записи {0} из {1}", held, reader.RecordCount));
 				}
 			}
 		}

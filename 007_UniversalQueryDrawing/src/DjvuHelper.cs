@@ -61,7 +61,8 @@ namespace UniversalQuery.Drawing
 
                 var script = new StringBuilder();
                 for (var page = 1; page <= count; page++)
-                    script.AppendFormat("select {0}; save-page-with \"{1}\"; ", page, PagePath(folder, page));
+                    // djvused reads \ and " inside a quoted string as escapes.
+                    script.AppendFormat("select {0}; save-page-with \"{1}\"; ", page, PagePath(folder, page).Replace("\\", "\\\\").Replace("\"", "\\\""));
                 Run(source, script.ToString());
 
                 var result = new DjvuInfo();

@@ -47,7 +47,7 @@ namespace UniversalQuery.Drawing
             var gif = System.Text.Encoding.ASCII.GetBytes("GIF");
             var png = new byte[] { 137, 80, 78, 71 };     
             var tif1 = new byte[] { 73, 73, 42 };       
-            var tif2 = new byte[] { 77, 77, 42 };        
+            var tif2 = new byte[] { 77, 77, 0, 42 };        
             var jpg1 = new byte[] { 255, 216, 255, 224 };
             var jpg2 = new byte[] { 255, 216, 255, 225 };
 

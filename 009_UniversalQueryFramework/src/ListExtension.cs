@@ -34,7 +34,7 @@ namespace UniversalQuery.Framework
             // The seed is the tick count cast to int, so calls within the same tick produce the
             // same order.
             var r = new Random((int)DateTime.UtcNow.Ticks);
-            for (int i = 0; i < n - 1; i++)
+            for (int i = 0; i < n; i++)
             {
                 // Picks r1 in [i, Count - 1] and swaps it into slot i.
                 int r1 = i + r.Next(collection.Count - i);

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -30,7 +31,7 @@ namespace Framework.Tests
             Assert.Equal("bmp", ImageHelper.FileType(Bytes("BM")));
             Assert.Equal("gif", ImageHelper.FileType(Bytes("GIF89a")));
             Assert.Equal("png", ImageHelper.FileType(new byte[] { 137, 80, 78, 71, 13, 10 }));
-            Assert.Equal("tiff", ImageHelper.FileType(new byte[] { 77, 77, 42, 0 }));
+            Assert.Equal("tiff", ImageHelper.FileType(new byte[] { 77, 77, 0, 42 }));
             var jpeg = new byte[] { 255, 216, 255, 225, 0, 0, 0, 0, 0, 0, 0, 0 };
             Assert.Equal("jpg", ImageHelper.FileType(jpeg));
             Assert.True(ImageHelper.IsJpegImage(jpeg));
@@ -49,7 +50,18 @@ namespace Framework.Tests
             var bundle = DjvuSample.Bundle(folder, 3);
             Assert.Equal(DjvuType.MultiPage, ImageHelper.KindOfDjvu(bundle));
 
-            Assert.True(ImageHelper.DjvuLib.TrySplitDjvu(bundle, out var info));
+            // A temporary folder holding a backslash, as every Windows one does.
+            var temp = Environment.GetEnvironmentVariable("TMPDIR");
+            Environment.SetEnvironmentVariable("TMPDIR", Directory.CreateDirectory(Path.Combine(folder, "a\\\"b")).FullName);
+            DjvuHelper.DjvuInfo info;
+            try
+            {
+                Assert.True(ImageHelper.DjvuLib.TrySplitDjvu(bundle, out info));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TMPDIR", temp);
+            }
 
             Assert.Equal(3, info.Pages.Count);
             Assert.All(info.Pages, p => Assert.Equal(DjvuType.Single, ImageHelper.KindOfDjvu(p.Buffer)));

@@ -147,6 +147,8 @@ namespace Framework.Tests
             var three = list.ToRandom(3);
             Assert.Equal(3, three.Distinct().Count());
             Assert.Equal(list, list.ToRandom(0).OrderBy(i => i));
+            // Every one of the n slots is drawn, the last one too.
+            Assert.True(Enumerable.Range(0, 200).Select(_ => list.ToRandom(1)[0]).Distinct().Count() > 1);
         }
 
         [Fact]

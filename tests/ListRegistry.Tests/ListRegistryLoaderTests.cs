@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Legacy.ListRegistry;
 using UniversalQuery.Framework;
@@ -100,6 +101,17 @@ namespace ListRegistry.Tests
             var file = ListFiles.Dbf("087-001.dbf", new[] { ListFiles.Row(), ListFiles.Row(r => r["FAM"] = null), ListFiles.Row(r => r["IM"] = null) }, 2);
 
             Assert.Equal(new[] { "В строке: 3 отсутствует обязательное поле: IM" }, Load(file, out var model));
+            Assert.Equal(2, model.Items.Count);
+        }
+
+        [Fact]
+        public void CutDbfGivesTheRecordsItHolds()
+        {
+            var bytes = File.ReadAllBytes(ListFiles.Dbf("087-001.dbf", Enumerable.Range(0, 5).Select(_ => ListFiles.Row())));
+            int headerSize = BitConverter.ToUInt16(bytes, 8), recordSize = BitConverter.ToUInt16(bytes, 10);
+            var file = ListFiles.Bytes("087-001.dbf", bytes.Take(headerSize + 2 * recordSize).ToArray());
+
+            Assert.StartsWith("Не удалось прочитать записи из файла списка", Assert.Single(Load(file, out var model)));
             Assert.Equal(2, model.Items.Count);
         }
 

@@ -101,6 +101,8 @@ namespace Request.Tests
             Assert.Contains("'Отсканированные документы' обязательно должны содержать 'Паспорт'", list.Select(m => m.Text));
             Assert.Contains("'Отсканированные документы' обязательно должны содержать 'СНИЛС'", list.Select(m => m.Text));
             Assert.Contains(list, m => m.Text.Contains("Фамилия"));
+            // Each residence address names itself in the label.
+            Assert.Contains("Ошибка в заполнении параметра: 'Сведения об адресе проживания заявителя:Адрес постоянного места жительства:Российский адрес, ввод вручную:Регион'. Укажите регион", list.Select(m => m.Text));
 
             Assert.Equal("PFR-Pen-Dat-" + DateTime.Today.ToString("dd_MM_yyyy") + "-ORG-xxx-xxx-xxxxxx-Reg-xxx-Rai-xxx-Snils-xxx-xxx-xxx-xx", RequestModel.GetFileName(model));
             Assert.Equal("xxx-xxx-xxx-xx", RequestModel.GetFolderName(model));

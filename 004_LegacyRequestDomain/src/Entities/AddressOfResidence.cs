@@ -36,7 +36,7 @@ namespace Legacy.Request.Domain.Entities
         /// <summary>
         /// Адрес постоянного места жительства
         /// </summary>
-        [PropertyName("Адрес постоянного места жительства", false)]
+        [PropertyName("Адрес постоянного места жительства", true)]
         public EnterAddress AddressOfPermanentResidence
         {
             get { return _addressOfPermanentResidence; }
@@ -45,7 +45,7 @@ namespace Legacy.Request.Domain.Entities
         /// <summary>
         /// Адрес временного места жительства
         /// </summary>
-        [PropertyName("Адрес временного места жительства", false)]
+        [PropertyName("Адрес временного места жительства", true)]
         public EnterAddress AddressOfTemporaryResidence
         {
             get { return _addressOfTemporaryResidence; }
@@ -54,7 +54,7 @@ namespace Legacy.Request.Domain.Entities
         /// <summary>
         /// Адрес фактического места жительства
         /// </summary>
-        [PropertyName("Адрес фактического места жительства", false)]
+        [PropertyName("Адрес фактического места жительства", true)]
         public EnterAddress AddressOfActualResidence
         {
             get { return _addressOfActualResidence; }
