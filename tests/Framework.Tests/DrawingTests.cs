@@ -41,6 +41,8 @@ namespace Framework.Tests
         }
     }
 
+    // The split test moves TMPDIR: the tests that read the temporary path share its collection.
+    [Collection("temp path")]
     public class DjvuHelperTests
     {
         [Fact]

@@ -129,6 +129,7 @@ namespace Framework.Tests
         }
     }
 
+    [Collection("temp path")]
     public class SmallHelperTests
     {
         [Fact]
