@@ -667,11 +667,14 @@ namespace Legacy.Request
 
                         var isAddressComplete = IsComplete(enterAddress.ForeignAddress);
 
+                        // The request holds one foreign address pair, so the values an earlier
+                        // residence wrote stay.
                         RouteEnter(p => p.model.MainPerson.AddressOfResidence.AddressOfTemporaryResidence.ForeignAddress.AddressStringRus, null);
                         stringValue = enterAddress.ForeignAddress.AddressStringRus;
                         if (!isAddressComplete || IsValid(stringValue))
                         {
-                            result.ResidenceAddress_Claimer_ForeignRus = stringValue;//Адрес_Проживания
+                            if (!result.Context.ContainsKey("ResidenceAddress_Claimer_ForeignRus"))
+                                result.ResidenceAddress_Claimer_ForeignRus = stringValue;//Адрес_Проживания
                             IsValidEnd();
                         }
 
@@ -679,7 +682,8 @@ namespace Legacy.Request
                         stringValue = enterAddress.ForeignAddress.AddressBeforeDepartureString;
                         if (!isAddressComplete || IsValid(stringValue))
                         {
-                            result.ResidenceAddress_Claimer_BeforeDeparture = stringValue;//Адрес_Проживания
+                            if (!result.Context.ContainsKey("ResidenceAddress_Claimer_BeforeDeparture"))
+                                result.ResidenceAddress_Claimer_BeforeDeparture = stringValue;//Адрес_Проживания
                             IsValidEnd();
                         }
                     }
@@ -835,11 +839,14 @@ namespace Legacy.Request
 
                         var isAddressComplete = IsComplete(enterAddress.ForeignAddress);
 
+                        // The request holds one foreign address pair, so the values an earlier
+                        // residence wrote stay.
                         RouteEnter(p => p.model.MainPerson.AddressOfResidence.AddressOfActualResidence.ForeignAddress.AddressStringRus, null);
                         stringValue = enterAddress.ForeignAddress.AddressStringRus;
                         if (!isAddressComplete || IsValid(stringValue))
                         {
-                            result.ResidenceAddress_Claimer_ForeignRus = stringValue;//Адрес_Проживания
+                            if (!result.Context.ContainsKey("ResidenceAddress_Claimer_ForeignRus"))
+                                result.ResidenceAddress_Claimer_ForeignRus = stringValue;//Адрес_Проживания
                             IsValidEnd();
                         }
 
@@ -847,7 +854,8 @@ namespace Legacy.Request
                         stringValue = enterAddress.ForeignAddress.AddressBeforeDepartureString;
                         if (!isAddressComplete || IsValid(stringValue))
                         {
-                            result.ResidenceAddress_Claimer_BeforeDeparture = stringValue;//Адрес_Проживания
+                            if (!result.Context.ContainsKey("ResidenceAddress_Claimer_BeforeDeparture"))
+                                result.ResidenceAddress_Claimer_BeforeDeparture = stringValue;//Адрес_Проживания
                             IsValidEnd();
                         }
                     }

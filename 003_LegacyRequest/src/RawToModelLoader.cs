@@ -244,7 +244,7 @@ namespace Legacy.Request
                         RequestModelCheckerConst.SNILS_Exists,
                         out snilsNotexists))
                     {
-                        // Не разобран
+                        model.MainPerson.NotExistsSnils = snilsNotexists;
                     }                    
 
                     // Если есть

@@ -476,7 +476,9 @@ namespace Legacy.Request
             if (!typeof(T).IsEnum)
             { throw new ArgumentException("T must be an enumerated type"); }
 
-            if (!Enum.TryParse(value.ToString(CultureInfo.InvariantCulture), true, out selected))
+            // A number that no member (or, for flags, no set of members) names prints as digits.
+            if (!Enum.TryParse(value.ToString(CultureInfo.InvariantCulture), true, out selected)
+                || int.TryParse(selected.ToString(), out _))
             {
                 if (!_withoutError)
                 {

@@ -461,8 +461,9 @@ namespace Legacy.Request
 			bool split)
 		{
 			var djvGen = ImageHelper.DjvuLib;
-			// The split pattern adds a page number, so page 3 of document 2 is "M-2_3.djvu".
-			var fileName = document.Mask + (split ? "-{0}_{1}.djvu" : "-{0}.djvu");
+			// The split pattern adds a page number, so page 3 of document 2 is "M-2_3.djvu". The
+			// extension follows the file's type.
+			var fileName = document.Mask + (split ? "-{0}_{1}.{2}" : "-{0}.{2}");
 			var xitem = new XElement("LinkToDocument");
 			var xname = new XElement("Name", document.Name);
 			xitem.Add(xname);
@@ -478,7 +479,7 @@ namespace Legacy.Request
 					DjvuHelper.DjvuInfo info;
 					if (djvGen.TrySplitDjvu(img, out info)) {
 						foreach (var page in info.Pages) {
-							var name = string.Format(fileName, no, counter);
+							var name = string.Format(fileName, no, counter, "djvu");
 							filesDictionary.Add(name, page.Buffer);
 							var xfile = new XElement("File");
 							xname = new XElement("Name", name);
@@ -493,7 +494,7 @@ namespace Legacy.Request
 					}
 				}
 				if (!djvuIsSplited) {
-					var name = string.Format(fileName, no, counter);
+					var name = string.Format(fileName, no, counter, ImageHelper.FileType(img));
 					filesDictionary.Add(name, img);
 					var xfile = new XElement("File");
 					xname = new XElement("Name", name);

@@ -323,7 +323,12 @@ namespace Legacy.Request {
       get { return _mainPerson; }
       set {
         if (Equals(value, _mainPerson)) return;
+        // The handlers move to the new person, so documents and the recipient follow it.
+        _mainPerson.PropertyChanged -= OnMainPersonOnPropertyChanged;
+        _mainPerson.ThePerson.PropertyChanged -= OnMainPerson_ThePersonOnPropertyChanged;
         _mainPerson = value;
+        _mainPerson.PropertyChanged += OnMainPersonOnPropertyChanged;
+        _mainPerson.ThePerson.PropertyChanged += OnMainPerson_ThePersonOnPropertyChanged;
         OnPropertyChanged("MainPerson");
       }
     }

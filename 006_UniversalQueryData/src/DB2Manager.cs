@@ -31,7 +31,7 @@ namespace UniversalQuery.Data
         /// </summary>
         public IDbConnection GetConnection()
         {
-            IDbConnection connection;
+            IDbConnection connection = null;
             try
             {
                 connection = new Db2Connection(_connectionString);
@@ -39,6 +39,7 @@ namespace UniversalQuery.Data
             }
             catch (Exception ex)
             {
+                connection?.Dispose();
                 _log.Fatal(ex, CurrentClassName + "Failed to open connection");
                 // Rethrow keeps the original stack trace, so callers still get the provider error
                 // after logging.

@@ -76,7 +76,7 @@ namespace UniversalQuery.Framework
         {
             // SingleOrDefault throws InvalidOperationException when two members share the same
             // description.
-            var kvp = Cache<T>.descriptions.SingleOrDefault(p => p.Value.Equals(description));
+            var kvp = Cache<T>.descriptions.SingleOrDefault(p => string.Equals(p.Value, description));
             // The whole pair is compared, not just the key. A matched member whose value is
             // default(T) still counts as found, because its text is non-null.
             if (!kvp.Equals(default(KeyValuePair<T, string>))) return kvp.Key;
@@ -94,7 +94,7 @@ namespace UniversalQuery.Framework
         {
             // SingleOrDefault throws InvalidOperationException when two members share the same
             // name.
-            var kvp = Cache<T>.names.SingleOrDefault(p => p.Value.Equals(name));
+            var kvp = Cache<T>.names.SingleOrDefault(p => string.Equals(p.Value, name));
             if (!kvp.Equals(default(KeyValuePair<T, string>))) return kvp.Key;
             else throw new ArgumentOutOfRangeException(string.Format("Unknow description = '{1}' for type: '{0}'", typeof(T), name));
         }

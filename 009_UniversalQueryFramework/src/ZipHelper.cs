@@ -151,14 +151,14 @@ namespace UniversalQuery.Framework
                         return ReadEntryBytes(stream);
                     }
                 }
-                catch(Exception ex)
+                // The size cap's ApplicationException is not caught here, so the whole archive is
+                // rejected.
+                catch(Exception ex) when (!(ex is ApplicationException))
                 {
                     var msg = $"{CurrentClassName}Failed to get bytes from zip file: '{zip.Name}' entity: {e.Name}";
                     var log = QueryEnvironment.GetLog();
                     if (log != null)
                         log.Error(ex, msg);
-                    // This includes an entry that goes over the size cap, so it shows up as an
-                    // empty file.
                     return new byte[0];
                 }
             };

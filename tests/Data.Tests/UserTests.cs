@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Security.Principal;
 using UniversalQuery.Data.Entities;
 using Xunit;
 
@@ -65,6 +66,11 @@ namespace Data.Tests
             access[1].Available = 1;
             Assert.True(Db.Store(admin, id, access));
             Assert.Equal(new[] { 0, 1, 0 }, Db.GetAccess(id).Select(a => a.Available));
+
+            // A comma list of roles asks for any one of them.
+            IPrincipal clerk = new SysUserData { IsEmployee = true };
+            Assert.True(clerk.IsInRole("leader,claim"));
+            Assert.False(clerk.IsInRole("leader,team_lead"));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using UniversalQuery.Entities.Validations;
 using UniversalQuery.Framework;
@@ -8,6 +9,12 @@ namespace Framework.Tests
 {
     public class EnumHelperTests
     {
+        private enum Shade
+        {
+            [Display(Name = "Светлый")] Light,
+            [Display(Name = "Тёмный", Description = "Тёмный цвет")] Dark
+        }
+
         [Fact]
         public void DescriptionsAndBack()
         {
@@ -16,6 +23,8 @@ namespace Framework.Tests
             Assert.Contains("Проверка СНИЛС", EnumHelper.Descriptions<SectionEnum>());
             // An alias shows the description of the member it stands for.
             Assert.Equal(SectionEnum.NotTrueSnils.Description(), SectionEnum.StructError.Description());
+            // A member with a name alone is passed over.
+            Assert.Equal(Shade.Dark, "Тёмный цвет".EnumByDescription<Shade>());
         }
     }
 

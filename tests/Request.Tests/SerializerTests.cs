@@ -91,6 +91,17 @@ namespace Request.Tests
 
             var noRetirement = ClaimPackage.Files(ClaimPackage.Xml(x => x.Replace("<RetirementDate_Claimer_Main>01.01.2020</RetirementDate_Claimer_Main>", "")));
             Assert.EndsWith("Укажите дату выхода на пенсию", Load(noRetirement, out _).Single().Text);
+
+            // A pension kind is a set of known flags; an unknown one is not taken.
+            Load(ClaimPackage.Files(ClaimPackage.Xml(x => x.Replace("</Type_Statement_Of_Delivery>", "</Type_Statement_Of_Delivery><PensionKind_Granting>16</PensionKind_Granting>"))), out model);
+            Assert.Equal(PensionKindGrantingEnum.Без_вида_назначения, model.MainPerson.PensionKindGranting);
+            Load(ClaimPackage.Files(ClaimPackage.Xml(x => x.Replace("</Type_Statement_Of_Delivery>", "</Type_Statement_Of_Delivery><PensionKind_Granting>3</PensionKind_Granting>"))), out model);
+            Assert.Equal((PensionKindGrantingEnum)3, model.MainPerson.PensionKindGranting);
+
+            // A claimer without SNILS says so and leaves the number out.
+            var noSnils = ClaimPackage.Files(ClaimPackage.Xml(x => x.Replace("<SNILS_Claimer_Notexists>0</SNILS_Claimer_Notexists><SNILS_Claimer_Main>112-233-445 95</SNILS_Claimer_Main>", "<SNILS_Claimer_Notexists>1</SNILS_Claimer_Notexists>")));
+            Assert.Equal("", Load(noSnils, out model).ToString());
+            Assert.True(model.MainPerson.NotExistsSnils);
         }
 
         [Fact]
@@ -107,6 +118,11 @@ namespace Request.Tests
             Assert.Equal("PFR-Pen-Dat-" + DateTime.Today.ToString("dd_MM_yyyy") + "-ORG-xxx-xxx-xxxxxx-Reg-xxx-Rai-xxx-Snils-xxx-xxx-xxx-xx", RequestModel.GetFileName(model));
             Assert.Equal("xxx-xxx-xxx-xx", RequestModel.GetFolderName(model));
             Assert.Equal("Запрос", RequestModel.GetFileName(null));
+
+            // A new main person gets the model's handlers: the recipient follows the name.
+            model.MainPerson = new MainPerson();
+            model.MainPerson.ThePerson.LastName = "Петров";
+            Assert.Equal("Петров", model.Delivery.CreditInstitution.Recipient);
 
             Load(ClaimPackage.Files(), out model);
             Assert.Equal(ClaimPackage.Name, RequestModel.GetFileName(model));
@@ -134,6 +150,20 @@ namespace Request.Tests
             Assert.Equal("", Serializer.TrySerialize(folder, model).ToString());
             Loaded(Serializer.TryDeserialize(Path.Combine(folder, ClaimPackage.Name + ".xml"), out again), again);
             Directory.Delete(folder, true);
+
+            // Both residences abroad: the request's one foreign address pair keeps the permanent one.
+            var residence = model.MainPerson.AddressOfResidence;
+            residence.HasTemporaryResidenceAddress = true;
+            foreach (var address in new[] { residence.AddressOfPermanentResidence, residence.AddressOfTemporaryResidence })
+            {
+                address.Country.SelectedItem = address.Country.Items.Single(c => c.Code == "BY");
+                address.ForeignAddress.AddressBeforeDepartureString = "Москва";
+            }
+            residence.AddressOfPermanentResidence.ForeignAddress.AddressStringRus = "Минск, ул. Немига, 1";
+            residence.AddressOfTemporaryResidence.ForeignAddress.AddressStringRus = "Гомель, ул. Советская, 2";
+            var xml = new MemoryStream();
+            Serializer.Serialize(xml, model, out _);
+            Assert.Contains("<ResidenceAddress_Claimer_ForeignRus>Минск, ул. Немига, 1<", Encoding.UTF8.GetString(xml.ToArray()));
         }
 
         [Fact]
@@ -162,6 +192,7 @@ namespace Request.Tests
             scans.Build(null, false, false);
             Assert.Equal(new[] { "Паспорт", "Страховое свидетельство", "Другой документ" }, scans.DocTypeSet.Select(d => d.Name));
             Assert.Equal("Паспорт", scans.DocType.Name);
+            Assert.True(scans.CanAdd);
 
             scans.Build(null, true, false);
             Assert.Equal(6, scans.DocTypeSet.Count);

@@ -33,6 +33,7 @@ namespace Request.Tests
             Assert.StartsWith("Маска ввода", person["SnilsNumbers"]);
 
             Assert.Equal("Иванов Иван", new Person { LastName = "Иванов", FirstName = " Иван ", MiddleName = "" }.GetFullName());
+            Assert.Null(new TheDelegate { OrganizationName = null }.OrganizationName);
         }
 
         [Fact]
@@ -67,6 +68,8 @@ namespace Request.Tests
             Assert.Equal("Укажите Фамилия Имя Отчество на русском языке", bank["Recipient"]);
             bank.BIK = "0445";
             Assert.Equal("Укажите БИК Банка", bank["BIK"]);
+            bank.CorrespondingAccount = "ПАО Сбербанк";
+            Assert.Equal("Укажите корреспондентский счет", bank["CorrespondingAccount"]);
 
             var post = new FederalPostalService();
             Assert.Null(post["TypePension"]);
@@ -77,6 +80,19 @@ namespace Request.Tests
             Assert.Null(address["Postcode"]);
             address.Postcode = "12500";
             Assert.NotNull(address["Postcode"]);
+
+            // A complete street is not yet a complete address: house and postcode are missing.
+            var manual = new EnterAddress();
+            manual.LocalAddress.Region = "Москва";
+            manual.LocalAddress.City = "Москва";
+            manual.LocalAddress.Street = "Тверская";
+            Assert.True(manual.LocalAddress.IsComplete);
+            Assert.False(manual.IsComplete);
+
+            var foreign = new ForeignAddress { AddressStringRus = "Минск, ул. Немига, 1" };
+            Assert.False(foreign.IsComplete);
+            foreign.HideEnd = true;
+            Assert.True(foreign.IsComplete);
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace Legacy.Request.Entities
             Rebuild(docTypes);
             var passportType = _docTypeSet.FirstOrDefault(p => p.Code == ScanDocumentType.PassportCode);
             if (passportType != null)
-                _docType = passportType;
+                DocType = passportType;
         }
 
         public ObservableCollection<ScanDocumentType> DocTypeSet { get { return _docTypeSet; } }

@@ -237,7 +237,7 @@ namespace Legacy.Request.Domain.Entities
                         return "Поле обязательно для заполнения";
                     try
                     {
-                        if (!Regex.IsMatch(CorrespondingAccount, RegexPattern.ManyWordOnRusPattern))
+                        if (!Regex.IsMatch(CorrespondingAccount, RegexPattern.BankAccountPattern))
                             return "Укажите корреспондентский счет";
                     }
                     catch (ArgumentException)

@@ -599,9 +599,7 @@ namespace Legacy.Request.Domain.Entities
     {
       if (e.PropertyName == "IsComplete")
       {
-        // Takes the local address's flag as is, without the house, postcode and country checks of
-        // OnCompleted; the next full recompute replaces it.
-        IsComplete = _localAddress.IsComplete;
+        IsComplete = OnCompleted();
       }
       if (e.PropertyName == "ShowSearchAddress")
       {

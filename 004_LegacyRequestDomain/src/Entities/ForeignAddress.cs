@@ -82,6 +82,7 @@ namespace Legacy.Request.Domain.Entities
           return;
         _hideEnd = value;
         OnPropertyChanged("HideEnd");
+        IsComplete = OnCompleted();
       }
     }
 

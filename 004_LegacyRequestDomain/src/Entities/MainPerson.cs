@@ -108,7 +108,7 @@ namespace Legacy.Request.Domain.Entities
             get { return _person; }
             set
             {
-                if (value.Equals(_person)) return;
+                if (Equals(value, _person)) return;
                 _person = value;
                 OnPropertyChanged("ThePerson");
             }
@@ -160,10 +160,20 @@ namespace Legacy.Request.Domain.Entities
             }
         }
 
+        private bool _notExistsSnils;
         /// <summary>
-        /// Always false, so nothing bound to it can mark the SNILS as absent.
+        /// У заявителя нет и не было СНИЛС
         /// </summary>
-        public bool NotExistsSnils { get { return false; } }
+        public bool NotExistsSnils
+        {
+            get { return _notExistsSnils; }
+            set
+            {
+                if (value.Equals(_notExistsSnils)) return;
+                _notExistsSnils = value;
+                OnPropertyChanged("NotExistsSnils");
+            }
+        }
         private string _snilsNumbers;
         [PropertyName("СНИЛС", false)]
         public string SnilsNumbers

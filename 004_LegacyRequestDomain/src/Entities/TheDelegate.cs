@@ -110,7 +110,7 @@ namespace Legacy.Request.Domain.Entities
 			get { return _organizationName; }
 			set
 			{
-				if (value.Equals(_organizationName)) return;
+				if (Equals(value, _organizationName)) return;
 				_organizationName = value;
 				OnPropertyChanged("OrganizationName");
 			}
@@ -143,7 +143,7 @@ namespace Legacy.Request.Domain.Entities
 			get { return _person; }
 			set
 			{
-				if (value.Equals(_person)) return;
+				if (Equals(value, _person)) return;
 				_person = value;
 				OnPropertyChanged("ThePerson");
 			}

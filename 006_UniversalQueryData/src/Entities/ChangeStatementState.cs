@@ -187,6 +187,8 @@ namespace UniversalQuery.Data.Entities
       if (AttachedFile.Body != null)
         using (var md5 = MD5.Create())
           AttachedFile.Md5Bytes = md5.ComputeHash(AttachedFile.Body);
+      else
+        AttachedFile.Md5Bytes = null;
       return this;
     }
 

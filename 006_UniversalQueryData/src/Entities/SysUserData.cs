@@ -105,20 +105,21 @@ namespace UniversalQuery.Data.Entities
 			// A disabled account holds no role, even with IsAdmin set.
 			if (Disabled) return false;
 			if (IsAdmin) return true;
-			// role may list several names separated by commas, matched without regard to case.
+			// role may list several names separated by commas, matched without regard to case; the
+			// user needs any one of them.
 			foreach (string part in role.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 			{
-				if ("any".Equals(part, StringComparison.InvariantCultureIgnoreCase))
-					return IsEmployee || IsTeamLeader || IsLeader;
+				if ("any".Equals(part, StringComparison.InvariantCultureIgnoreCase) && (IsEmployee || IsTeamLeader || IsLeader))
+					return true;
 
-				if ("leader".Equals(part, StringComparison.InvariantCultureIgnoreCase))
-					return IsLeader;
+				if ("leader".Equals(part, StringComparison.InvariantCultureIgnoreCase) && IsLeader)
+					return true;
 
-				if ("team_lead".Equals(part, StringComparison.InvariantCultureIgnoreCase))
-					return IsTeamLeader;
+				if ("team_lead".Equals(part, StringComparison.InvariantCultureIgnoreCase) && IsTeamLeader)
+					return true;
 
-				if ("claim".Equals(part, StringComparison.InvariantCultureIgnoreCase))
-					return IsEmployee;
+				if ("claim".Equals(part, StringComparison.InvariantCultureIgnoreCase) && IsEmployee)
+					return true;
 			}
 			return false;
 		}
