@@ -43,7 +43,8 @@ namespace UniversalQuery.LocalData
               {
                 foreach(var type in asm.GetTypes())
                 {
-                  if(type.GetInterface(typeof(IPartLocalBuilder).FullName) == null)
+                  // Interfaces and abstract classes have no constructor to call.
+                  if(type.IsAbstract || type.GetInterface(typeof(IPartLocalBuilder).FullName) == null)
                   {
                     continue;
                   }
@@ -186,8 +187,8 @@ namespace UniversalQuery.LocalData
           {
             // special logic for skip files or put into directory
             var skipFullPaths = new List<string>();
-            // skipList must not be null. Its entries are relative to the data directory. They are
-            // made absolute so they can match the paths Directory.GetFiles returns. Matching is
+            // skipList must not be null. Its entries are relative to the data directory. They and
+            // the paths Directory.GetFiles returns are made absolute so they can match. Matching is
             // exact and case-sensitive.
             foreach(var skip in skipList)
             {
@@ -196,7 +197,7 @@ namespace UniversalQuery.LocalData
             // Only top-level files are packed, and subdirectories are not included.
             foreach(var file in Directory.GetFiles(localPath))
             {
-              if (skipFullPaths.Contains(file))
+              if (skipFullPaths.Contains(Path.GetFullPath(file)))
               {
                 continue;
               }
@@ -231,7 +232,7 @@ namespace UniversalQuery.LocalData
     }
 
     /// <summary>
-    /// Disposes each part builder once. Later calls do nothing.
+    /// Disposes each part builder once, but not from the finalizer. Later calls do nothing.
     /// </summary>
     void Dispose(bool disposing)
     {
@@ -239,9 +240,12 @@ namespace UniversalQuery.LocalData
       {
         return;
       }
-      foreach(var source in _sources)
+      if(disposing)
       {
-        source.Dispose();
+        foreach(var source in _sources)
+        {
+          source.Dispose();
+        }
       }
       _disposed = true;
     }

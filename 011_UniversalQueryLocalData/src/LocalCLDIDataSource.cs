@@ -39,62 +39,67 @@ namespace UniversalQuery.LocalData
         #endregion
         #region static-методы работы с кэшированными списками
         /// <summary>
-        /// Double-checked lazy load. The field is volatile, so a reader outside the lock sees
-        /// either null or a fully built cache. One load fills all five caches, so whichever getter
-        /// runs first loads them all.
+        /// Double-checked lazy load. The field is volatile and read once outside the lock, so a
+        /// reader sees either null or a fully built cache, even while Recreate clears it. One load
+        /// fills all five caches, so whichever getter runs first loads them all.
         /// </summary>
         private static List<CLDIRegion> GetRegionList()
         {
-            if (_regionList != null) return _regionList;
+            var cached = _regionList;
+            if (cached != null) return cached;
             lock (m_lock) {
                 if (_regionList != null) return _regionList;
                 InitializeWithoutLock();
+                return _regionList;
             }
-            return _regionList;
         }
 
 
         private static Dictionary<int, List<CLDIDistrict>> GetDistrictList()
         {
-            if (_districtDict != null) return _districtDict;
+            var cached = _districtDict;
+            if (cached != null) return cached;
             lock (m_lock) {
                 if (_districtDict != null) return _districtDict;
                 InitializeWithoutLock();
+                return _districtDict;
             }
-            return _districtDict;
         }
 
 
         private static Dictionary<int, List<CLDIRaion>> GetRaionListByRegion()
         {
-            if (_raionsByRegions != null) return _raionsByRegions;
+            var cached = _raionsByRegions;
+            if (cached != null) return cached;
             lock (m_lock) {
                 if (_raionsByRegions != null) return _raionsByRegions;
                 InitializeWithoutLock();
+                return _raionsByRegions;
             }
-            return _raionsByRegions;
         }
 
 
         private static Dictionary<int, Dictionary<int, List<CLDIRaion>>> GetRaionListByRegionAndDistrict()
         {
-            if (_raionsByRegionsAndDistrict != null) return _raionsByRegionsAndDistrict;
+            var cached = _raionsByRegionsAndDistrict;
+            if (cached != null) return cached;
             lock (m_lock) {
                 if (_raionsByRegionsAndDistrict != null) return _raionsByRegionsAndDistrict;
                 InitializeWithoutLock();
+                return _raionsByRegionsAndDistrict;
             }
-            return _raionsByRegionsAndDistrict;
         }
 
 
         private static Dictionary<string, ReRaItem> GetReRaList()
         {
-            if (_rera != null) return _rera;
+            var cached = _rera;
+            if (cached != null) return cached;
             lock (m_lock) {
                 if (_rera != null) return _rera;
                 InitializeWithoutLock();
+                return _rera;
             }
-            return _rera;
         }
 
 

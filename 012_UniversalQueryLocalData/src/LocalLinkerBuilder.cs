@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using NLog;
+using UniversalQuery.Framework;
 
 namespace UniversalQuery.LocalData {
   /// <summary>
@@ -46,9 +47,10 @@ namespace UniversalQuery.LocalData {
 
     public void Build(LocalDataSourceRegistry registry, SchemeSource scheme)
     {
-      // The record gets the rebuild time in UTC, not the assembly linker timestamp that GetApp
-      // uses.
-      var ts = DateTime.UtcNow;
+      // The record gets the assembly linker timestamp, as GetApp writes it.
+      DateTime ts;
+      if (!AssemblyLinker.TryRetrieveLinkerTimestamp(out ts))
+        throw new ApplicationException("Failed to retrieve linker timestamp");
 
       var linkerDataSource = registry.Get<LocalLinkerDataSource>();
       if (!linkerDataSource.Recreate(ts))

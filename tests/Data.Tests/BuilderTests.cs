@@ -16,6 +16,13 @@ namespace Data.Tests
     {
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 
+        /// <summary>
+        /// The part scan meets this interface too and must pass it by.
+        /// </summary>
+        public interface IDerivedPart : IPartLocalBuilder
+        {
+        }
+
         [DbFact]
         public void OfficeTreeFromDatabaseBecomesStorageAndPackage()
         {
@@ -46,6 +53,8 @@ namespace Data.Tests
                         Assert.Equal(new[] { "Химки" }, cldi.GetRaions(regions.Single(r => r.Code == "60")).Select(r => r.Name));
                         Assert.Equal(new[] { "Новый округ", "Центральный" }, cldi.GetDistricts(regions.Single(r => r.Code == "87")).Select(d => d.Name));
                         Assert.Equal(AssemblyLinker.GetVersionBlock(), registry.Get<ILocalLinkerDataSource>().GetApp(false).VersionBlock);
+                        Assert.True(AssemblyLinker.TryRetrieveLinkerTimestamp(out var linked));
+                        Assert.Equal(linked, registry.Get<ILocalLinkerDataSource>().GetApp(false).LinkerTimestamp, TimeSpan.FromSeconds(1));
                     }
                     Assert.StartsWith("RegionCode;DistrictCode;Code;Name", File.ReadAllText(Path.Combine(folder, "cldi_raion.csv")).TrimStart('\uFEFF'));
 
