@@ -132,21 +132,21 @@ namespace Legacy.ListRegistry
 
 			#region File Name check
 
-			// True means a file-name error was already added, so the next check does not add the
-			// same message twice.
-			bool success = false;
+			// Set once a file-name error is added, so the next check does not add the same message
+			// twice.
+			bool hasNameError = false;
 
 			if (!_registry.IsSupportedFileName(filename)) {
 				_log.Error("Failed to get list request model file name on path" );
 				string sample = _registry.GetFileNameSample();
 				_list.Add(SectionEnum.File, string.Format(IsNotSupportedFileName, sample));
-				success = true;
+				hasNameError = true;
 			}
 
 			// The parameters are read even after a failed name check. The office code check below
 			// then runs on whatever they hold.
 			ListRegistry.FilenameParams filenameParams = _registry.GetFilenameParams(filename);
-			if (!success && !filenameParams.Success) {
+			if (!hasNameError && !filenameParams.Success) {
 				string sample = _registry.GetFileNameSample();
 				_list.Add(SectionEnum.File, string.Format(IsNotSupportedFileName, sample));
 			}
@@ -175,10 +175,10 @@ namespace Legacy.ListRegistry
 				// A read failure becomes a File message and returns early, leaving the model
 				// empty.
 				try {
-					using (var info = new FileStream(fileName, FileMode.Open, FileAccess.Read)) {
-						var buffer = new byte[info.Length];
-						info.Read(buffer, 0, (int)info.Length);
-						ms.Write(buffer, 0, (int)info.Length);
+					using (var file = new FileStream(fileName, FileMode.Open, FileAccess.Read)) {
+						var buffer = new byte[file.Length];
+						file.Read(buffer, 0, (int)file.Length);
+						ms.Write(buffer, 0, (int)file.Length);
 					}
 				} catch (Exception e) {
 					_log.Error(e, "Failed to read from file: {0}", fileName);

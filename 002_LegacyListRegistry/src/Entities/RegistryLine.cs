@@ -190,11 +190,8 @@ namespace Legacy.ListRegistry.Entities
 
 				// Zero-pads to three digits: Reg 7 gives 1007 and then "007", Reg 45 gives "045".
 				// The district goes to A_RAYON, not A_RN.
-				int num = 1000 + reRa.Reg;
-				A_REGION = num.ToString().Substring(1, 3);
-
-				num = 1000 + reRa.Rai;
-				A_RAYON = num.ToString().Substring(1, 3);
+				A_REGION = (1000 + reRa.Reg).ToString().Substring(1, 3);
+				A_RAYON = (1000 + reRa.Rai).ToString().Substring(1, 3);
 			} else {
 				bool hasError = false;
 
@@ -220,11 +217,8 @@ namespace Legacy.ListRegistry.Entities
 							region = reRa.Reg;
 							district = reRa.Rai;
 
-							int num = 1000 + reRa.Reg;
-							A_REGION = num.ToString().Substring(1, 3);
-
-							num = 1000 + reRa.Rai;
-							A_RAYON = num.ToString().Substring(1, 3);
+							A_REGION = (1000 + reRa.Reg).ToString().Substring(1, 3);
+							A_RAYON = (1000 + reRa.Rai).ToString().Substring(1, 3);
 						}
 					} else if (!int.TryParse(A_RAYON, out district)) {
 						if (!string.IsNullOrEmpty(A_RAYON)) {
