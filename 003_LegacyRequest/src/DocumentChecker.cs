@@ -34,7 +34,7 @@ namespace Legacy.Request {
     }
 
     private IList<IRule> Build() {
-      var array = new IRule[]{
+      var rules = new IRule[]{
         new Default(_log),
         new Retirement_Pension(_log),
         new Disability_Pension(_log),
@@ -46,7 +46,7 @@ namespace Legacy.Request {
       // Every rule shown keeps the base Priority of 10, and OrderBy is a stable sort, so the
       // conveyor keeps the declaration order with Default first. Since both merges below keep the
       // first entry per key, moving Default changes which rule's entry survives a duplicate.
-      return array.OrderBy(p => p.Priority).ToArray();
+      return rules.OrderBy(p => p.Priority).ToArray();
     }
 
     private List<ScanDocumentType> ScanList() {
@@ -72,11 +72,11 @@ namespace Legacy.Request {
     public IEnumerable<ScanDocumentType> GetDocuments(PensionGranting selected, bool extradite, bool simplified) {
       var collection = ScanList();
 
-      var array = simplified ? _conveyorSimplified : _conveyor;
+      var rules = simplified ? _conveyorSimplified : _conveyor;
       // The first rule to offer a Code wins, and later duplicates are skipped. Codes act as
       // dictionary keys, so a scan type with a null Code would throw here.
       var dictionary = new Dictionary<string, ScanDocumentType>();
-      foreach (var rule in array) {
+      foreach (var rule in rules) {
         foreach (var item in rule.GetDocuments(selected, extradite, collection)) {
           // Key matching uses the default comparer, which is ordinal and case-sensitive.
           if (dictionary.ContainsKey(item.Code) == false) {
@@ -106,9 +106,9 @@ namespace Legacy.Request {
     /// attached image, so an empty result means nothing is missing.
     /// </summary>
     public IEnumerable<RequiredDocument> Check(RequestModel model) {
-      var array = model.Simplified ? _conveyorSimplified : _conveyor;
+      var rules = model.Simplified ? _conveyorSimplified : _conveyor;
       var dictionary = new Dictionary<string, RequiredDocument>();
-      foreach (var rule in array) {
+      foreach (var rule in rules) {
         foreach (var item in rule.Check(model)) {
           // Entries are merged by display Name, not by code. When Default and a pension rule both
           // report "Паспорт", only the first one reached is kept, along with its Priority.
@@ -131,7 +131,7 @@ namespace Legacy.Request {
     /// Pairs the image code to look for with the Name and Priority reported when no image with that
     /// code is attached.
     /// </summary>
-    private class SameDocumnet {
+    private class SameDocument {
       public string Code { get; set; }
       public string Name { get; set; }
       public int Priority { get; set; }
@@ -187,7 +187,7 @@ namespace Legacy.Request {
       /// <summary>
       /// Entries are produced in the order of list, one at most per entry.
       /// </summary>
-      protected IEnumerable<RequiredDocument> Check(RequestModel model, IList<SameDocumnet> list) {
+      protected IEnumerable<RequiredDocument> Check(RequestModel model, IList<SameDocument> list) {
         // ImagesCollection is read only when the result is enumerated, because this is an
         // iterator.
         var collection = model.DocumentCollection.ImagesCollection;
@@ -218,8 +218,8 @@ namespace Legacy.Request {
       /// The CanAdd helpers other than CanAddResidencePermit always return true and ignore model.
       /// They only fix the code, the Name shown to the user and the Priority for each document.
       /// </summary>
-      protected static Boolean CanAddPassport(RequestModel model, out SameDocumnet documnet) {
-        documnet = new SameDocumnet {
+      protected static Boolean CanAddPassport(RequestModel model, out SameDocument sameDocument) {
+        sameDocument = new SameDocument {
           Code = ScanDocumentType.PassportCode,
           Name = "Паспорт",
           Priority = 10
@@ -227,8 +227,8 @@ namespace Legacy.Request {
         return true;
       }
 
-      protected static Boolean CanAddSnils(RequestModel model, out SameDocumnet documnet) {
-        documnet = new SameDocumnet {
+      protected static Boolean CanAddSnils(RequestModel model, out SameDocument sameDocument) {
+        sameDocument = new SameDocument {
           Code = ScanDocumentType.SnilsCode,
           Name = "СНИЛС",
           Priority = 10
@@ -236,8 +236,8 @@ namespace Legacy.Request {
         return true;
       }
 
-      protected static Boolean CanAddClaimScanData(RequestModel model, out SameDocumnet documnet) {
-        documnet = new SameDocumnet {
+      protected static Boolean CanAddClaimScanData(RequestModel model, out SameDocument sameDocument) {
+        sameDocument = new SameDocument {
           Code = ScanDocumentType.ClaimScan,
           Name = "Заявление о назначении пенсии",
           Priority = 5
@@ -245,8 +245,8 @@ namespace Legacy.Request {
         return true;
       }
 
-      protected static Boolean CanAddStatementAboutDeliveryOfPensionScanData(RequestModel model, out SameDocumnet documnet) {
-        documnet = new SameDocumnet {
+      protected static Boolean CanAddStatementAboutDeliveryOfPensionScanData(RequestModel model, out SameDocument sameDocument) {
+        sameDocument = new SameDocument {
           Code = ScanDocumentType.StatementAboutDeliveryOfPensionScan,
           Name = "Заявление о доставке пенсии",
           Priority = 5
@@ -254,8 +254,8 @@ namespace Legacy.Request {
         return true;
       }
 
-      protected static Boolean CanAddConsentToProcessingOfPersonalData(RequestModel model, out SameDocumnet documnet) {
-        documnet = new SameDocumnet {
+      protected static Boolean CanAddConsentToProcessingOfPersonalData(RequestModel model, out SameDocument sameDocument) {
+        sameDocument = new SameDocument {
           Code = ScanDocumentType.ConsentToProcessingOfPersonalData,
           Name = "Согласие на обработку персональных данных",
           Priority = 5
@@ -263,8 +263,8 @@ namespace Legacy.Request {
         return true;
       }
 
-      protected static Boolean CanAddDeathСertificate(RequestModel model, out SameDocumnet documnet) {
-        documnet = new SameDocumnet {
+      protected static Boolean CanAddDeathСertificate(RequestModel model, out SameDocument sameDocument) {
+        sameDocument = new SameDocument {
           Code = ScanDocumentType.DeathСertificateCode,
           Name = "Свидетельство о смерти",
           Priority = 20
@@ -272,8 +272,8 @@ namespace Legacy.Request {
         return true;
       }
 
-      protected static Boolean CanAddWorkBook(RequestModel model, out SameDocumnet documnet) {
-        documnet = new SameDocumnet {
+      protected static Boolean CanAddWorkBook(RequestModel model, out SameDocument sameDocument) {
+        sameDocument = new SameDocument {
           Code = ScanDocumentType.WorkBookCode,
           Name = "Трудовая книжка",
           Priority = 20
@@ -283,11 +283,11 @@ namespace Legacy.Request {
 
       /// <summary>
       /// A residence permit is needed only when IsCitizen is true, a first citizenship is selected,
-      /// and its code is not the Russian Federation code. documnet stays null whenever this returns
+      /// and its code is not the Russian Federation code. sameDocument stays null whenever this returns
       /// false.
       /// </summary>
-      protected static Boolean CanAddResidencePermit(RequestModel model, out SameDocumnet documnet) {
-        documnet = null;
+      protected static Boolean CanAddResidencePermit(RequestModel model, out SameDocument sameDocument) {
+        sameDocument = null;
         if (!model.MainPerson.IsCitizen) {
           return false;
         }
@@ -299,7 +299,7 @@ namespace Legacy.Request {
         if (Citizenship.RussianFederationCode.Equals(item.Code)) {
           return false;
         }
-        documnet = new SameDocumnet {
+        sameDocument = new SameDocument {
           Code = ScanDocumentType.ResidencePermitCode,
           Name = "Вид на жительство",
           Priority = 30
@@ -379,28 +379,28 @@ namespace Legacy.Request {
 
       public override IEnumerable<RequiredDocument> Check(RequestModel model) {
         // обязательные документы
-        var collection = new List<SameDocumnet>();
+        var collection = new List<SameDocument>();
         // Default has no pension-type check, so this base set is required for every application,
         // even before a type is chosen. A handed-over claim swaps passport and SNILS for the three
         // claim documents.
         if (model.ExtraditeClaim) {
-          if (CanAddClaimScanData(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddClaimScanData(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddConsentToProcessingOfPersonalData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddConsentToProcessingOfPersonalData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         } else {
           // паспорт
-          if (CanAddPassport(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddPassport(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
           // снилс
-          if (CanAddSnils(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddSnils(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         }
         // собираем
@@ -449,19 +449,19 @@ namespace Legacy.Request {
       /// </summary>
       public override IEnumerable<RequiredDocument> Check(RequestModel model) {
         // обязательные документы
-        var collection = new List<SameDocumnet>();
-        if (CanAddClaimScanData(model, out var documnet)) {
-          collection.Add(documnet);
+        var collection = new List<SameDocument>();
+        if (CanAddClaimScanData(model, out var sameDocument)) {
+          collection.Add(sameDocument);
         }
-        if (CanAddStatementAboutDeliveryOfPensionScanData(model, out documnet)) {
-          collection.Add(documnet);
+        if (CanAddStatementAboutDeliveryOfPensionScanData(model, out sameDocument)) {
+          collection.Add(sameDocument);
         }
-        if (CanAddConsentToProcessingOfPersonalData(model, out documnet)) {
-          collection.Add(documnet);
+        if (CanAddConsentToProcessingOfPersonalData(model, out sameDocument)) {
+          collection.Add(sameDocument);
         }
         // There is no CanAdd helper here, so the certificate of employment is added
         // unconditionally with Priority 30.
-        collection.Add(new SameDocumnet {
+        collection.Add(new SameDocument {
           Code = ScanDocumentType.CertificateOfEmployment,
           Name = "Справка с места работы",
           Priority = 30
@@ -543,33 +543,33 @@ namespace Legacy.Request {
           yield break;
         }
         // обязательные документы
-        var collection = new List<SameDocumnet>();
+        var collection = new List<SameDocument>();
         if (model.ExtraditeClaim) {
-          if (CanAddClaimScanData(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddClaimScanData(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddConsentToProcessingOfPersonalData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddConsentToProcessingOfPersonalData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         } else {
           // паспорт
-          if (CanAddPassport(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddPassport(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
           // снилс
-          if (CanAddSnils(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddSnils(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // справка о трудовой деятельности
-          if (CanAddWorkBook(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddWorkBook(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // ВНЖ
-          if (CanAddResidencePermit(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddResidencePermit(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         }
         // собираем
@@ -658,33 +658,33 @@ namespace Legacy.Request {
           yield break;
         }
         // обязательные документы
-        var collection = new List<SameDocumnet>();
+        var collection = new List<SameDocument>();
         if (model.ExtraditeClaim) {
-          if (CanAddClaimScanData(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddClaimScanData(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddConsentToProcessingOfPersonalData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddConsentToProcessingOfPersonalData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         } else {
           // паспорт
-          if (CanAddPassport(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddPassport(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
           // снилс
-          if (CanAddSnils(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddSnils(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // справка о трудовой деятельности
-          if (CanAddWorkBook(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddWorkBook(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // ВНЖ
-          if (CanAddResidencePermit(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddResidencePermit(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         }
         // собираем
@@ -767,33 +767,33 @@ namespace Legacy.Request {
           yield break;
         }
         // обязательные документы
-        var collection = new List<SameDocumnet>();
+        var collection = new List<SameDocument>();
         if (model.ExtraditeClaim) {
-          if (CanAddClaimScanData(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddClaimScanData(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddConsentToProcessingOfPersonalData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddConsentToProcessingOfPersonalData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         } else {
           // паспорт
-          if (CanAddPassport(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddPassport(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
           // снилс
-          if (CanAddSnils(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddSnils(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // свидетельство о смерти
-          if (CanAddDeathСertificate(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddDeathСertificate(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // ВНЖ
-          if (CanAddResidencePermit(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddResidencePermit(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         }
         // собираем
@@ -870,29 +870,29 @@ namespace Legacy.Request {
           yield break;
         }
         // обязательные документы
-        var collection = new List<SameDocumnet>();
+        var collection = new List<SameDocument>();
         if (model.ExtraditeClaim) {
-          if (CanAddClaimScanData(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddClaimScanData(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddConsentToProcessingOfPersonalData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddConsentToProcessingOfPersonalData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         } else {
           // паспорт
-          if (CanAddPassport(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddPassport(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
           // снилс
-          if (CanAddSnils(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddSnils(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // ВНЖ
-          if (CanAddResidencePermit(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddResidencePermit(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         }
         // собираем
@@ -963,33 +963,33 @@ namespace Legacy.Request {
           yield break;
         }
         // обязательные документы
-        var collection = new List<SameDocumnet>();
+        var collection = new List<SameDocument>();
         if (model.ExtraditeClaim) {
-          if (CanAddClaimScanData(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddClaimScanData(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddConsentToProcessingOfPersonalData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddConsentToProcessingOfPersonalData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         } else {
           // паспорт
-          if (CanAddPassport(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddPassport(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
           // снилс
-          if (CanAddSnils(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddSnils(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // свидетельство о смерти
-          if (CanAddDeathСertificate(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddDeathСertificate(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // ВНЖ
-          if (CanAddResidencePermit(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddResidencePermit(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         }
         // собираем
@@ -1048,29 +1048,29 @@ namespace Legacy.Request {
           yield break;
         }
         // обязательные документы
-        var collection = new List<SameDocumnet>();
+        var collection = new List<SameDocument>();
         if (model.ExtraditeClaim) {
-          if (CanAddClaimScanData(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddClaimScanData(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddStatementAboutDeliveryOfPensionScanData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
-          if (CanAddConsentToProcessingOfPersonalData(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddConsentToProcessingOfPersonalData(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         } else {
           // паспорт
-          if (CanAddPassport(model, out var documnet)) {
-            collection.Add(documnet);
+          if (CanAddPassport(model, out var sameDocument)) {
+            collection.Add(sameDocument);
           }
           // снилс
-          if (CanAddSnils(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddSnils(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
           // ВНЖ
-          if (CanAddResidencePermit(model, out documnet)) {
-            collection.Add(documnet);
+          if (CanAddResidencePermit(model, out sameDocument)) {
+            collection.Add(sameDocument);
           }
         }
         // собираем

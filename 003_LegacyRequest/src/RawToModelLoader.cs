@@ -1,7 +1,6 @@
 #region Using directives
 
 using System;
-using System.Collections.Generic;
 using Legacy.Request.Domain.Entities;
 using Legacy.Request.Storage.Entities;
 using UniversalQuery.Entities.Claim;
@@ -20,10 +19,7 @@ namespace Legacy.Request
     {
         #region Constructors
 
-        /// <summary>
-        /// The cast on null selects the MsgList constructor overload that takes a message sequence.
-        /// </summary>
-        public RawToModelLoader() : this(new MsgList((IEnumerable<MsgItem>)null)) { }
+        public RawToModelLoader() : this(new MsgList()) { }
         public RawToModelLoader(MsgList list) : base(list) { }
 
         #endregion
@@ -1116,32 +1112,30 @@ namespace Legacy.Request
 
                         // Серия
                         value = data.DocumentSeries_Claimer_Identification;
-                        // The casts reach the members declared on LegalDocument. DivCode below is
-                        // set on Passport directly.
                         if (IsValid(value))
                         {
-                            ((LegalDocument)mainDocument).Series = value;
+                            mainDocument.Series = value;
                         }
 
                         // Номер
                         value = data.DocumentNumber_Claimer_Identification;
                         if (IsValid(value))
                         {
-                            ((LegalDocument)mainDocument).Number = value;
+                            mainDocument.Number = value;
                         }
 
                         // Дата выдачи
                         value = data.DocumentIssueDate_Claimer_Identification;
                         if (IsValid(value, out valueDateTime))
                         {
-                            ((LegalDocument)mainDocument).IssueDate = valueDateTime;
+                            mainDocument.IssueDate = valueDateTime;
                         }
 
                         // Кем выдан
                         value = data.DocumentIssueWho_Claimer_Identification;
                         if (IsValid(value))
                         {
-                            ((LegalDocument)mainDocument).IssuedBy = value;
+                            mainDocument.IssuedBy = value;
                         }
 
                         // Код подразделения

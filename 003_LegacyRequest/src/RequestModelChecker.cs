@@ -25,7 +25,7 @@ namespace Legacy.Request
     internal abstract class RequestModelChecker
     {
         
-        #region private dds
+        #region private fields
 
         /// <summary>
         /// When true, messages are suppressed; return values and out values are unaffected. It
@@ -42,7 +42,7 @@ namespace Legacy.Request
 
         #endregion
 
-        #region protected singleStrings
+        #region protected messages
 
         protected static readonly string RequestDoesNotContainRequiredParameter =
             "Запрос не содержит обязательного параметра: '{0}'";
@@ -414,8 +414,8 @@ namespace Legacy.Request
             {
                 if (!_withoutError)
                 {
-                    var name1 = GetName();
-                    var message = string.Format(ErrorInCompletingParameterExpectedToList, name1, name, handbook);
+                    var label = GetName();
+                    var message = string.Format(ErrorInCompletingParameterExpectedToList, label, name, handbook);
                     _list.Add(_section, message);
                 }
 
@@ -435,9 +435,9 @@ namespace Legacy.Request
             {
                 if (!_withoutError)
                 {
-                    var name1 = GetCode();
-                    var message1 = string.Format(RequestDoesNotContainRequiredParameter, name1);
-                    _list.Add(_section, message1);
+                    var label = GetCode();
+                    var message = string.Format(RequestDoesNotContainRequiredParameter, label);
+                    _list.Add(_section, message);
                 }
             }
 
@@ -457,8 +457,8 @@ namespace Legacy.Request
             {
                 if (!_withoutError)
                 {
-                    var name1 = GetName();
-                    var message = string.Format(ErrorInCompletingParameterExpectedToList, name1, name, handbook);
+                    var label = GetName();
+                    var message = string.Format(ErrorInCompletingParameterExpectedToList, label, name, handbook);
                     _list.Add(_section, message);
                 }
 
@@ -513,7 +513,7 @@ namespace Legacy.Request
             return true;
         }
 
-        /// <summary> Document контейнер содержит внедументы документов </summary>.
+        /// <summary> Контейнер содержит образы обязательных документов </summary>.
         protected bool ContainsDocumentImage(IEnumerable<RequiredDocument> collection)
         {
             var result = true;
@@ -530,7 +530,7 @@ namespace Legacy.Request
             return result;
         }
 
-        /// <summary> Document содержит внедументы </summary>.
+        /// <summary> Документ содержит отсканированные образы </summary>.
         protected bool ContainsImageInDocument(DocumentImages document)
         {
             if (document.Image == null && document.ImageCollection.Count < 1)
@@ -601,12 +601,12 @@ namespace Legacy.Request
 
         private string GetName()
         {
-            return GetNameIntenal(_expressionName);
+            return GetNameInternal(_expressionName);
         }
 
         private string GetCode()
         {
-            return GetNameIntenal(_expressionCode);
+            return GetNameInternal(_expressionCode);
         }
 
         /// <summary>
@@ -618,11 +618,11 @@ namespace Legacy.Request
         /// named "Серия" and Passport named "Паспорт" with Append, the label is "Паспорт:Серия".
         /// With no attributed member, or no member expression at all, the label is ".UNKNOW".
         /// </summary>
-        private static string GetNameIntenal(Expression expression)
+        private static string GetNameInternal(Expression expression)
         {
             var name = new StringBuilder();
 
-            var qb = -1;
+            var level = -1;
 
             var memberExpression = CastToMemberExpression(expression);
             while (memberExpression != null)
@@ -630,13 +630,13 @@ namespace Legacy.Request
                 // PropertyNameAttribute
                 var customAttribute = Attribute.GetCustomAttribute(memberExpression.Member, typeof(PropertyNameAttribute));
 
-                qb++;
+                level++;
 
                 memberExpression = CastToMemberExpression(memberExpression.Expression);
 
                 if (customAttribute == null)
                 {
-                    if (qb >= 2)
+                    if (level >= 2)
                     {
                         break;
                     }

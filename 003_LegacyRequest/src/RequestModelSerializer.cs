@@ -50,9 +50,9 @@ namespace Legacy.Request
 
 		private const string ArchiveExceedsSize = "Архив превышает допустимый размер '{0}'";
 
-		private const string FindFileIsNotAttachedToRequesInPacket = "К заявлению не прикреплен файл: '{0}' из набора для {1}";
+		private const string FileOfSetIsNotAttachedToRequest = "К заявлению не прикреплен файл: '{0}' из набора для {1}";
 
-		private const string FindFileIsAttachedToReques = "Найден файл не прикрепленный к заявлению: '{0}'";
+		private const string FoundFileIsNotAttachedToRequest = "Найден файл не прикрепленный к заявлению: '{0}'";
 
 		private static readonly Regex m_fileNameRegex = new Regex(Consts.FileNameRegexPattern, RegexOptions.IgnoreCase);
 
@@ -96,9 +96,9 @@ namespace Legacy.Request
 				default: {
 						// Any extension other than .zip or .xml, including none, returns one error
 						// and an empty model.
-						var list = new MsgList(null);
+						var list = new MsgList();
 						_log.Error("Not the type of file being processed: " + ext);
-						list.Add((SectionEnum)48, FileHasInvalidFormat, MsgType.Error);
+						list.Add(SectionEnum.OpenFile, FileHasInvalidFormat, MsgType.Error);
 						model = new RequestModel();
 						return list;
 					}
@@ -142,7 +142,7 @@ namespace Legacy.Request
 
 		public MsgList TryZipDeserialize(Dictionary<string, byte[]> input, out RequestModel model, LoadImagesEnum loadImages, bool withOutSnils)
 		{
-			_list = new MsgList(null);
+			_list = new MsgList();
 			// xmlBody keeps the raw XML of the last call only when it was parsed. Otherwise it
 			// stays null.
 			xmlBody = null;
@@ -212,12 +212,12 @@ namespace Legacy.Request
 				_list.Add(SectionEnum.Archive, message, MsgType.Error);
 				return;
 			}
-			var xmlStream = files[entryFileName];
+			var xmlBytes = files[entryFileName];
 			// The request XML leaves the set so it is not reported as an unattached file.
 			files.Remove(entryFileName);
 			var loader = new RawToModelLoader(_list);
 			RequestModelRaw raw;
-			using (var stream = new MemoryStream(xmlStream)) {
+			using (var stream = new MemoryStream(xmlBytes)) {
 				stream.Position = 0;
 				var serializer = new XmlSerializer(typeof(RequestModelRaw));
 				try {
@@ -231,11 +231,11 @@ namespace Legacy.Request
 				catch (Exception e) {
 					var message = string.Format(FailedToDeserializeFile, entryFileName);
 					_list.Add(SectionEnum.Archive, message, MsgType.Error);
-					_log.Error(e, "Failed to deserialize 'xmlStream' to 'RequestModelRaw'");
+					_log.Error(e, "Failed to deserialize 'xmlBytes' to 'RequestModelRaw'");
 					return;
 				}
 				model = loader.Run(raw);
-				xmlBody = xmlStream;
+				xmlBody = xmlBytes;
 			}
 			// Package signatures sit next to the XML under its full name plus the extension, for
 			// example "name.xml.sign".
@@ -262,7 +262,7 @@ namespace Legacy.Request
 			// a warning. The XML, the package signatures and the document files and signatures
 			// must all be removed first.
 			foreach (var fileName in files.Keys) {
-				var message = string.Format(FindFileIsAttachedToReques, fileName);
+				var message = string.Format(FoundFileIsNotAttachedToRequest, fileName);
 				_list.Add(SectionEnum.Archive, message, MsgType.Warn);
 			}
 			checker.EndCheckContainsDocumentImages(model, loadImages);
@@ -349,7 +349,7 @@ namespace Legacy.Request
 				files.Remove(fileName);
 			}
 			foreach (var fileName in fileNameNotSet) {
-				var message = string.Format(FindFileIsNotAttachedToRequesInPacket, fileName, link.Name);
+				var message = string.Format(FileOfSetIsNotAttachedToRequest, fileName, link.Name);
 				_list.Add(SectionEnum.Archive, message, MsgType.Error);
 			}
 			return document;
@@ -409,7 +409,7 @@ namespace Legacy.Request
 
 		public MsgList Serialize(Stream stream, RequestModel model, out IDictionary<string, byte[]> files, bool split = false)
 		{
-			_list = new MsgList(null);
+			_list = new MsgList();
 			files = new Dictionary<string, byte[]>();
 			var checker = new ModelToRawChecker(_list);
 			var context = checker.Run(model);
@@ -443,7 +443,7 @@ namespace Legacy.Request
 				}
 				root.Add(links);
 			}
-			var document1 = new XDocument(root);
+			var xmlDocument = new XDocument(root);
 			var settings = new XmlWriterSettings() {
 				Encoding = Encoding.UTF8,
 				OmitXmlDeclaration = false,
@@ -452,7 +452,7 @@ namespace Legacy.Request
 			// XmlWriter leaves the target stream open by default, so the zip entry can still be
 			// closed after this.
 			using (var writer = XmlWriter.Create(stream, settings)) {
-				document1.Save(writer);
+				xmlDocument.Save(writer);
 			}
 			return _list;
 		}
@@ -469,7 +469,7 @@ namespace Legacy.Request
 			xitem.Add(xname);
 			var images = new XElement("Images");
 			if (document.Image != null) {
-				bool djvuIsSplited = false;
+				bool djvuIsSplit = false;
 				var img = document.Image;
 				int counter = 1;
 				// Only a multi-page DjVu is split, and only on request. A failed split adds a
@@ -487,13 +487,13 @@ namespace Legacy.Request
 							images.Add(xfile);
 							counter++;
 						}
-						djvuIsSplited = true;
+						djvuIsSplit = true;
 					}
 					else {
-						_list.Add(SectionEnum.ScanFiles, string.Format("Не удалось разобрать файл: {0}", document.Mask), (MsgType)3);
+						_list.Add(SectionEnum.ScanFiles, string.Format("Не удалось разобрать файл: {0}", document.Mask), MsgType.Error);
 					}
 				}
-				if (!djvuIsSplited) {
+				if (!djvuIsSplit) {
 					var name = string.Format(fileName, no, counter, ImageHelper.FileType(img));
 					filesDictionary.Add(name, img);
 					var xfile = new XElement("File");

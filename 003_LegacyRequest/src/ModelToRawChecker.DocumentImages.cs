@@ -4,7 +4,7 @@ using UniversalQuery.Validation;
 namespace Legacy.Request
 {
     /// <summary>
-    /// RequestModelChecker para validar que el modelo posea información suficiente para exportar una ley.
+    /// Проверка наличия в модели запроса изображений обязательных документов.
     /// </summary>
     internal sealed partial class ModelToRawChecker : RequestModelChecker
     {
@@ -14,7 +14,7 @@ namespace Legacy.Request
         /// </summary>
         public void EndCheckContainsDocumentImages(RequestModel model, LoadImagesEnum loadImages = LoadImagesEnum.WithImages)
         {
-            //si no se solicitó verificar las imágenes, salimos del método.
+            //Проверка документов и изображений не запрошена
             if (loadImages == LoadImagesEnum.WithoutImagesAndDocument)
                 return;
 
@@ -23,7 +23,7 @@ namespace Legacy.Request
             IEnumerable<RequiredDocument> required = DocumentChecker.Instance.Check(model);
             ContainsDocumentImage(required);
 
-            //si no se solicitó validar el contenido de las imágenes, terminamos acá
+            //Проверка содержимого изображений не запрошена
             if (loadImages == LoadImagesEnum.WithoutImages)
                 return;
 
