@@ -40,7 +40,7 @@ namespace Legacy.Request.Domain.Entities
         private string _otherCountry;
 
         /// <summary>Заполнить обязательно</summary>
-        private bool _сompleted;
+        private bool _completed;
 
         #endregion
 
@@ -164,16 +164,16 @@ namespace Legacy.Request.Domain.Entities
         {
             get
             {
-                return _сompleted;
+                return _completed;
             }
             set
             {
-                if (value == _сompleted)
+                if (value == _completed)
                 {
                     return;
                 }
 
-                _сompleted = value;
+                _completed = value;
                 OnPropertyChanged("IsComplete");
             }
         }
@@ -212,12 +212,12 @@ namespace Legacy.Request.Domain.Entities
 
             // Russia is the default selection when present; otherwise the selection is left as it
             // was.
-            var сountry = _items.FirstOrDefault(p =>
+            var country = _items.FirstOrDefault(p =>
                 p.Code == Country.RussianFederationCode);
 
-            if (сountry != null)
+            if (country != null)
             {
-                _selectedItem = сountry;
+                _selectedItem = country;
             }
         }
 

@@ -42,7 +42,7 @@ namespace Legacy.Request.Domain.Entities
     /// <summary>
     /// Полно ли заполнен адрес (True = полностью)
     /// </summary>
-    private Boolean _сompleted;
+    private Boolean _completed;
 
     /// <summary>
     /// Указывает, заполнен ли адрес

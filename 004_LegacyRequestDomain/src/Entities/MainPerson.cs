@@ -25,8 +25,8 @@ namespace Legacy.Request.Domain.Entities
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 
         #region Свойства
-        private readonly ObservableCollection<ClaimType> _сlaimTypeCollection;
-        public ObservableCollection<ClaimType> ClaimTypeCollection { get { return _сlaimTypeCollection; } }
+        private readonly ObservableCollection<ClaimType> _claimTypeCollection;
+        public ObservableCollection<ClaimType> ClaimTypeCollection { get { return _claimTypeCollection; } }
 
         private ClaimType _selectedClaimType;
         public ClaimType SelectedClaimType
@@ -70,8 +70,8 @@ namespace Legacy.Request.Domain.Entities
             }
         }
 
-        private readonly ObservableCollection<Citizenship> _сitizenshipCollection;
-        public ObservableCollection<Citizenship> CitizenshipCollection { get { return _сitizenshipCollection; } }
+        private readonly ObservableCollection<Citizenship> _citizenshipCollection;
+        public ObservableCollection<Citizenship> CitizenshipCollection { get { return _citizenshipCollection; } }
 
         private Citizenship _selectedFirstCitizenship;
         [PropertyName("Гражданство", false)]
@@ -86,8 +86,8 @@ namespace Legacy.Request.Domain.Entities
             }
         }
 
-        private readonly ObservableCollection<Citizenship> _сitizenshipSecondCollection;
-        public ObservableCollection<Citizenship> CitizenshipSecondCollection { get { return _сitizenshipSecondCollection; } }
+        private readonly ObservableCollection<Citizenship> _citizenshipSecondCollection;
+        public ObservableCollection<Citizenship> CitizenshipSecondCollection { get { return _citizenshipSecondCollection; } }
 
         private Citizenship _selectedSecondCitizenship;
         [PropertyName("Второе гражданство", false)]
@@ -437,12 +437,12 @@ namespace Legacy.Request.Domain.Entities
             _log = Log;
             _db = RamStorage.Instance;
 
-            _сlaimTypeCollection = new ObservableCollection<ClaimType>();
+            _claimTypeCollection = new ObservableCollection<ClaimType>();
 
             _isCitizen = true;
             
-            _сitizenshipCollection = new ObservableCollection<Citizenship>();
-            _сitizenshipSecondCollection = new ObservableCollection<Citizenship>();
+            _citizenshipCollection = new ObservableCollection<Citizenship>();
+            _citizenshipSecondCollection = new ObservableCollection<Citizenship>();
 
             _person = new Person();
             _birthDate = DateTime.Today.AddYears(-60);
@@ -493,27 +493,27 @@ namespace Legacy.Request.Domain.Entities
 
             // Both lists are filled with the same instances from storage. If storage has no list,
             // both stay empty and only an error is logged.
-            _сitizenshipCollection.Clear();
-            _сitizenshipSecondCollection.Clear();
+            _citizenshipCollection.Clear();
+            _citizenshipSecondCollection.Clear();
             foreach (var navigation in navigationCollection)
             {
-                _сitizenshipCollection.Add(navigation);
-                _сitizenshipSecondCollection.Add(navigation);
+                _citizenshipCollection.Add(navigation);
+                _citizenshipSecondCollection.Add(navigation);
             }
 
-            if(_сitizenshipCollection.Any())
+            if(_citizenshipCollection.Any())
             {
                 // The default first citizenship is the entry with the Russian Federation code. If
                 // no such entry exists, the selection stays null.
-                var russianFederation = _сitizenshipCollection.FirstOrDefault(p => p.Code == Citizenship.RussianFederationCode);
+                var russianFederation = _citizenshipCollection.FirstOrDefault(p => p.Code == Citizenship.RussianFederationCode);
                 if (russianFederation != null) _selectedFirstCitizenship = russianFederation;
             }
 
-            if (_сitizenshipSecondCollection.Any())
+            if (_citizenshipSecondCollection.Any())
             {
                 // Only the second list gets the Citizenship.None placeholder at index 0, and only
                 // when storage returned entries. So "no second citizenship" is the default choice.
-                _сitizenshipSecondCollection.Insert(0, Citizenship.None);
+                _citizenshipSecondCollection.Insert(0, Citizenship.None);
                 _selectedSecondCitizenship = Citizenship.None;
             }
         }
@@ -530,14 +530,14 @@ namespace Legacy.Request.Domain.Entities
                 return;
             }
 
-            _сlaimTypeCollection.Clear();
+            _claimTypeCollection.Clear();
             foreach (var navigation in navigationCollection)
             {
-                _сlaimTypeCollection.Add(navigation);
+                _claimTypeCollection.Add(navigation);
             }
             // Defaults the selection to the self claim type, found by Name. If it is absent, the
             // selection stays null, which OnItSelf still treats as self.
-            var selfClaimType = _сlaimTypeCollection.FirstOrDefault(p => p.Name == ClaimType.Self);
+            var selfClaimType = _claimTypeCollection.FirstOrDefault(p => p.Name == ClaimType.Self);
             if (selfClaimType != null)
             {
                 _selectedClaimType = selfClaimType;
