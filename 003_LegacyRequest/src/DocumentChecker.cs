@@ -263,9 +263,9 @@ namespace Legacy.Request {
         return true;
       }
 
-      protected static Boolean CanAddDeathСertificate(RequestModel model, out SameDocument sameDocument) {
+      protected static Boolean CanAddDeathCertificate(RequestModel model, out SameDocument sameDocument) {
         sameDocument = new SameDocument {
-          Code = ScanDocumentType.DeathСertificateCode,
+          Code = ScanDocumentType.DeathCertificateCode,
           Name = "Свидетельство о смерти",
           Priority = 20
         };
@@ -788,7 +788,7 @@ namespace Legacy.Request {
             collection.Add(sameDocument);
           }
           // свидетельство о смерти
-          if (CanAddDeathСertificate(model, out sameDocument)) {
+          if (CanAddDeathCertificate(model, out sameDocument)) {
             collection.Add(sameDocument);
           }
           // ВНЖ
@@ -937,7 +937,7 @@ namespace Legacy.Request {
             yield return scan;
             continue;
           }
-          if (scan.Code == ScanDocumentType.DeathСertificateCode) {
+          if (scan.Code == ScanDocumentType.DeathCertificateCode) {
             yield return scan;
             continue;
           }
@@ -984,7 +984,7 @@ namespace Legacy.Request {
             collection.Add(sameDocument);
           }
           // свидетельство о смерти
-          if (CanAddDeathСertificate(model, out sameDocument)) {
+          if (CanAddDeathCertificate(model, out sameDocument)) {
             collection.Add(sameDocument);
           }
           // ВНЖ

@@ -350,7 +350,7 @@ namespace Legacy.Request.Storage
                            });
             result.Add(new ScanDocumentType
                                {
-                                   Code = ScanDocumentType.DeathСertificateCode,
+                                   Code = ScanDocumentType.DeathCertificateCode,
                                    Name = "Свидетельство о смерти",
                                    Mask = "СвидетельствоОСмерти",
                                    Priority = 100
@@ -422,7 +422,7 @@ namespace Legacy.Request.Storage
                 // InvalidCastException. If the property holds null, the following ContainsKey
                 // throws ArgumentNullException.
                 Ttype1 key1 = (Ttype1) prop1.GetValue(entity, null);
-                Tfind value = (Tfind) (object) entity;
+                Tfind value = (Tfind) entity;
                 // Whether the duplicate is overwritten or rejected depends on the global flag read
                 // at this moment, so another thread changing it mid-loop affects this call.
                 if (result.ContainsKey(key1))
@@ -473,7 +473,7 @@ namespace Legacy.Request.Storage
             foreach (IEntity entity in entities)
             {
                 Ttype1 key1 = (Ttype1)prop1.GetValue(entity, null);
-                Tfind value = (Tfind)(object)entity;
+                Tfind value = (Tfind)entity;
                 // The list for a key is created on its first occurrence, so every list in the
                 // result has at least one item.
                 if (!result.ContainsKey(key1))

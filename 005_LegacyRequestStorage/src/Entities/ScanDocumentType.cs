@@ -19,7 +19,7 @@ namespace Legacy.Request.Storage.Entities
         public const string BirthCertificateCode = "BIRTH";
         public const string DocumentsOfEducationalInstitutionCode = "EDUCATION";
         public const string ResidencePermitCode = "RESIDENCE";
-        public const string DeathСertificateCode = "DEATH";
+        public const string DeathCertificateCode = "DEATH";
 
         /// <summary>
         /// Любой другой документ; только его название можно изменить.
@@ -35,7 +35,7 @@ namespace Legacy.Request.Storage.Entities
         {
             ClaimScan, StatementAboutDeliveryOfPensionScan, ConsentToProcessingOfPersonalData, PassportCode, SnilsCode,
             WorkBookCode, CertificateOfMarriageCode, CertificateOfEmployment, MilitaryIDCode, BirthCertificateCode,
-            DocumentsOfEducationalInstitutionCode, ResidencePermitCode, DeathСertificateCode
+            DocumentsOfEducationalInstitutionCode, ResidencePermitCode, DeathCertificateCode
         };
 
         /// <summary>
