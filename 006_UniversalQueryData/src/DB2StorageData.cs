@@ -318,15 +318,15 @@ WHERE ID=? AND CLAIM_TYPE=? AND CLAIM_METHOD_CODE=?";
             var owner = change.Owner.ToHistory();
             owner.Access = GetAccess(cn, tn, owner.ID);
 
-            var d = change.ToHistory();
+            var changes = change.ToHistory();
 
-            return _StoreHistory(cn, tn, owner, d, action);
+            return _StoreHistory(cn, tn, owner, changes, action);
         }
 
-        private bool _StoreHistory(IDbConnection cn, IDbTransaction tn, SysUserHistory owner, StatementStateHistory d, HistoryEnum action)
+        private bool _StoreHistory(IDbConnection cn, IDbTransaction tn, SysUserHistory owner, StatementStateHistory changes, HistoryEnum action)
         {
             var historyOwner = ToXmlDocument(owner);
-            var historyChanges = ToXmlDocument(d);
+            var historyChanges = ToXmlDocument(changes);
             // The markers follow the column list: first the two XML snapshots with ID and action,
             // then the copied user and claim fields. The param object keeps that same order.
             const string query =
@@ -338,7 +338,7 @@ WHERE ID=? AND CLAIM_TYPE=? AND CLAIM_METHOD_CODE=?";
 							, ?, ?, ?, ?, ?)";
             var param = new
             {
-                ID = d.ID,
+                ID = changes.ID,
                 SYSUSER_ID = owner.ID,
                 SYSUSER = historyOwner,
                 BODY = historyChanges,
@@ -348,11 +348,11 @@ WHERE ID=? AND CLAIM_TYPE=? AND CLAIM_METHOD_CODE=?";
                 SYSUSER_LastName = owner.LastName,
                 SYSUSER_MiddleName = owner.MiddleName,
                 SYSUSER_Division = owner.Division,
-                BODY_NEXTREGION = d.NextRegion,
-                BODY_NEXTRAION = d.NextRaion,
-                BODY_VERSION = d.Version,
-                BODY_CURRENTSTATE = d.CurrentState,
-                BODY_NEXTSTATE = d.NextState
+                BODY_NEXTREGION = changes.NextRegion,
+                BODY_NEXTRAION = changes.NextRaion,
+                BODY_VERSION = changes.Version,
+                BODY_CURRENTSTATE = changes.CurrentState,
+                BODY_NEXTSTATE = changes.NextState
             };
             using (var wd = _log.LogWatchDog(new { Query = query, Parameters = param }))
             {
@@ -548,11 +548,11 @@ FETCH FIRST 1 ROWS ONLY";
             var owner = sysUser.ToHistory();
             owner.Access = GetAccess(cn, tn, owner.ID);
 
-            var d = data.ToHistory();
-            d.Access = GetAccess(cn, tn, data.ID);
+            var changes = data.ToHistory();
+            changes.Access = GetAccess(cn, tn, data.ID);
 
             var ownerHistory = ToXmlDocument(owner);
-            var changeHistory = ToXmlDocument(d);
+            var changeHistory = ToXmlDocument(changes);
             const string query = "INSERT INTO SYSUSER_HISTORY(ID, SYSUSER_ID, SYSUSER, BODY, ACTION) VALUES(?, ?, ?, ?, ?)";
             var param = new { ID = data.ID, SYSUSER_ID = sysUser.ID, SYSUSER = ownerHistory, BODY = changeHistory, ACTION = action.ToString() };
             using (var wd = _log.LogWatchDog(new { Query = query, Parameters = param }))
@@ -1337,8 +1337,8 @@ WHERE ID=?";
             {
                 // The full list and its entries are read before deletion, so the history row keeps
                 // what was removed.
-                var d = GetRegistryList(cn, tn, id);
-                if (!_StoreHistory(cn, tn, owner, d, id, HistoryEnum.DELETE))
+                var registryList = GetRegistryList(cn, tn, id);
+                if (!_StoreHistory(cn, tn, owner, registryList, id, HistoryEnum.DELETE))
                     return false;
 
                 if (!DeleteRegistry(cn, tn, id))
@@ -1859,9 +1859,9 @@ where d.ORG=?";
             using (var tn = cn.BeginTransaction())
             {
                 // The organization is read before deletion, so history keeps the removed data.
-                var d = GetOrganization(cn, tn, id);
+                var organization = GetOrganization(cn, tn, id);
 
-                if (!_StoreHistory(cn, tn, owner, d, HistoryEnum.DELETE))
+                if (!_StoreHistory(cn, tn, owner, organization, HistoryEnum.DELETE))
                     return false;
 
                 if (!DeleteOrganization(cn, tn, id))
@@ -1908,8 +1908,8 @@ where d.ORG=?";
             using (var tn = cn.BeginTransaction())
             {
                 // The organization is read before closing, so history holds it as it was.
-                var d = GetOrganization(cn, tn, id);
-                if (!_StoreHistory(cn, tn, owner, d, HistoryEnum.UPDATE))
+                var organization = GetOrganization(cn, tn, id);
+                if (!_StoreHistory(cn, tn, owner, organization, HistoryEnum.UPDATE))
                     return false;
 
                 if (!CloseOrganization(cn, tn, id))
@@ -2050,10 +2050,10 @@ ORDER BY v.INCOME DESC";
                 gus.Add(gu, data);
             }
 
-            foreach (var x in gus)
+            foreach (var guItem in gus)
             {
-                var gu = x.Key;
-                var parentVal = x.Value;
+                var gu = guItem.Key;
+                var parentVal = guItem.Value;
                 foreach (var item in items.Where(p => p.GU.Equals(gu)))
                 {
                     var data = CLDITreeDataHelper.AddItem(retval, income, parentVal, gu, item.Region, item.Raion,
@@ -2356,8 +2356,8 @@ order by t.GU, t.SORT";
                 xmlSerializer.Serialize(mem, input);
                 mem.Position = 0;
 
-                var rdr = new XmlReaderSettings { IgnoreWhitespace = true };
-                using (var xmlReader = XmlReader.Create(mem, rdr))
+                var readerSettings = new XmlReaderSettings { IgnoreWhitespace = true };
+                using (var xmlReader = XmlReader.Create(mem, readerSettings))
                 {
                     xmlDocument = new XmlDocument();
                     xmlDocument.Load(xmlReader);

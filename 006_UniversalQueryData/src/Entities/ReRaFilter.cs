@@ -53,11 +53,8 @@ namespace UniversalQuery.Data.Entities
       var str = division.Value.ToString();
       Region = int.Parse(str.Substring(0, 2));
       Raion = int.Parse(str.Substring(6, 3));
-      int? nullable = Raion;
-      int num = 0;
-      if (!(nullable.GetValueOrDefault() == num & nullable.HasValue))
-        return;
-      Raion = null;
+      if (Raion == 0)
+        Raion = null;
     }
   }
 }

@@ -109,16 +109,16 @@ namespace UniversalQuery.Data.Entities
 			// user needs any one of them.
 			foreach (string part in role.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 			{
-				if ("any".Equals(part, StringComparison.InvariantCultureIgnoreCase) && (IsEmployee || IsTeamLeader || IsLeader))
+				if (Roles.Any.Equals(part, StringComparison.InvariantCultureIgnoreCase) && (IsEmployee || IsTeamLeader || IsLeader))
 					return true;
 
-				if ("leader".Equals(part, StringComparison.InvariantCultureIgnoreCase) && IsLeader)
+				if (Roles.Leader.Equals(part, StringComparison.InvariantCultureIgnoreCase) && IsLeader)
 					return true;
 
-				if ("team_lead".Equals(part, StringComparison.InvariantCultureIgnoreCase) && IsTeamLeader)
+				if (Roles.TeamLeader.Equals(part, StringComparison.InvariantCultureIgnoreCase) && IsTeamLeader)
 					return true;
 
-				if ("claim".Equals(part, StringComparison.InvariantCultureIgnoreCase) && IsEmployee)
+				if (Roles.Employee.Equals(part, StringComparison.InvariantCultureIgnoreCase) && IsEmployee)
 					return true;
 			}
 			return false;
