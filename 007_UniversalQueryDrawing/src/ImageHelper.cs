@@ -10,32 +10,32 @@ namespace UniversalQuery.Drawing
         static readonly Logger Log = LogManager.GetCurrentClassLogger();
         public static readonly DjvuHelper DjvuLib = new DjvuHelper(Log, "DjvuPath", null);
 
-        public static bool IsDjvu(byte[] a)
+        public static bool IsDjvu(byte[] buffer)
         {
             // Arrays shorter than 11 bytes are never DjVu, even though only the first seven bytes
             // are compared; a null array throws.
-            return a.Length > 10 && a[0] == 'A' && a[1] == 'T' && a[2] == '&' && a[3] == 'T' && a[4] == 'F' && a[5] == 'O' && a[6] == 'R';
+            return buffer.Length > 10 && buffer[0] == 'A' && buffer[1] == 'T' && buffer[2] == '&' && buffer[3] == 'T' && buffer[4] == 'F' && buffer[5] == 'O' && buffer[6] == 'R';
         }
 
-        public static DjvuType KindOfDjvu(byte[] a)
+        public static DjvuType KindOfDjvu(byte[] buffer)
         {
-            if (!IsDjvu(a))
+            if (!IsDjvu(buffer))
                 return DjvuType.NotSupported;
 
             // IsDjvu only guarantees 11 bytes, so the length is checked again before reading bytes
             // 12 to 19.
-            if (a.Length > 19 && a[12] == 'D' && a[13] == 'J' && a[14] == 'V' && a[15] == 'U' && a[16] == 'I' && a[17] == 'N' && a[18] == 'F' && a[19] == 'O')
+            if (buffer.Length > 19 && buffer[12] == 'D' && buffer[13] == 'J' && buffer[14] == 'V' && buffer[15] == 'U' && buffer[16] == 'I' && buffer[17] == 'N' && buffer[18] == 'F' && buffer[19] == 'O')
                 return DjvuType.Single;
 
-            if (a.Length > 19 && a[12] == 'D' && a[13] == 'J' && a[14] == 'V' && a[15] == 'M' && a[16] == 'D' && a[17] == 'I' && a[18] == 'R' && a[19] == 'M')
+            if (buffer.Length > 19 && buffer[12] == 'D' && buffer[13] == 'J' && buffer[14] == 'V' && buffer[15] == 'M' && buffer[16] == 'D' && buffer[17] == 'I' && buffer[18] == 'R' && buffer[19] == 'M')
                 return DjvuType.MultiPage;
 
             return DjvuType.NotSupported;
         }
 
-        public static bool IsJpegImage(byte[] a)
+        public static bool IsJpegImage(byte[] buffer)
         {
-            return a.Length > 10 && a[0] == 255 && a[1] == 216 && a[2] == 255;
+            return buffer.Length > 10 && buffer[0] == 255 && buffer[1] == 216 && buffer[2] == 255;
         }
 
         public static string FileType(byte[] buffer)
