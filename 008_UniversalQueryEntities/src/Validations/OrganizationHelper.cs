@@ -24,7 +24,7 @@ namespace UniversalQuery.Entities.Validations
 
         public static string ToFormat(string value)
         {
-            string value2 = CleanCode(value);
+            string digits = CleanCode(value);
 
             if (String.IsNullOrWhiteSpace(value))
             {
@@ -33,15 +33,15 @@ namespace UniversalQuery.Entities.Validations
 
             // Needs at least 12 digits and returns the fixed text instead of throwing when there
             // are fewer.
-            if (value2.Length < 12)
+            if (digits.Length < 12)
             {
                 return "Не верный формат";
             }
 
             // Digits after the twelfth are dropped, so "12345678901299" becomes "123-456-789012".
-            return string.Format(CultureInfo.InvariantCulture, "{0}-{1}-{2}", value2.Substring(0, 3),
-                value2.Substring(3, 3),
-                value2.Substring(6, 6));
+            return string.Format(CultureInfo.InvariantCulture, "{0}-{1}-{2}", digits.Substring(0, 3),
+                digits.Substring(3, 3),
+                digits.Substring(6, 6));
         }
     }
 }

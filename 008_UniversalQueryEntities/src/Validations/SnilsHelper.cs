@@ -30,25 +30,25 @@ namespace UniversalQuery.Entities.Validations
         /// </summary>
         public static string ToFormat(string value, bool withSep = false)
         {
-            string value2 = CleanSnils(value);
+            string digits = CleanSnils(value);
 
             if (string.IsNullOrWhiteSpace(value))
             {
                 return value;
             }
 
-            if (value2.Length < 11)
+            if (digits.Length < 11)
             {
                 return "Не верный формат";
             }
 
             var sep = !withSep ? " " : "-";
 
-            return string.Format("{0}-{1}-{2}{3}{4}", value2.Substring(0, 3),
-                value2.Substring(3, 3),
-                value2.Substring(6, 3),
+            return string.Format("{0}-{1}-{2}{3}{4}", digits.Substring(0, 3),
+                digits.Substring(3, 3),
+                digits.Substring(6, 3),
                 sep,
-                value2.Substring(9, 2));
+                digits.Substring(9, 2));
         }
 
         /// <summary>
