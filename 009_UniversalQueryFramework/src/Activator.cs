@@ -19,7 +19,6 @@ namespace UniversalQuery.Framework
         public static ObjectActivator CreateInstance(ConstructorInfo ctor)
         {
             // Inside this namespace, Activator means this class, not System.Activator.
-            Type type = ctor.DeclaringType;
             ParameterInfo[] paramsInfo = ctor.GetParameters();
 
             // The delegate receives all constructor arguments in one object array, in parameter
@@ -46,13 +45,11 @@ namespace UniversalQuery.Framework
 
             // Each call compiles a new delegate, so the compilation cost is paid on every call
             // here, not on every use of the result.
-            var compiled = (ObjectActivator)lambda.Compile();
-            return compiled;
+            return (ObjectActivator)lambda.Compile();
         }
 
         public static ObjectActivator<T> CreateInstance<T>(ConstructorInfo ctor)
         {
-            Type type = ctor.DeclaringType;
             ParameterInfo[] paramsInfo = ctor.GetParameters();
 
             ParameterExpression param =
@@ -71,8 +68,7 @@ namespace UniversalQuery.Framework
             // The same signature rule applies to ObjectActivator<T>.
             var lambda = Expression.Lambda(typeof(ObjectActivator<T>), newExp, param);
 
-            var compiled = (ObjectActivator<T>)lambda.Compile();
-            return compiled;
+            return (ObjectActivator<T>)lambda.Compile();
         }
     }
 }

@@ -26,32 +26,32 @@ namespace UniversalQuery.Framework
 
             // The index table covers the whole list even when only n items are taken, so each pick
             // can draw from every remaining index.
-            int[] a = new int[collection.Count];
-            for (int i = 0; i < a.Length; ++i)
+            int[] indexes = new int[collection.Count];
+            for (int i = 0; i < indexes.Length; ++i)
             {
-                a[i] = i;
+                indexes[i] = i;
             }
             // The seed is the tick count cast to int, so calls within the same tick produce the
             // same order.
-            var r = new Random((int)DateTime.UtcNow.Ticks);
+            var random = new Random((int)DateTime.UtcNow.Ticks);
             for (int i = 0; i < n; i++)
             {
-                // Picks r1 in [i, Count - 1] and swaps it into slot i.
-                int r1 = i + r.Next(collection.Count - i);
-                int temp = a[i];
-                a[i] = a[r1];
-                a[r1] = temp;
+                // Picks an index in [i, Count - 1] and swaps it into slot i.
+                int pick = i + random.Next(collection.Count - i);
+                int temp = indexes[i];
+                indexes[i] = indexes[pick];
+                indexes[pick] = temp;
             }
 
             // Holds exactly n items; an empty input gives an empty list.
-            var lt = new List<T>(n);
+            var result = new List<T>(n);
             for (int i = 0; i < n; i++)
             {
-                T item = collection[a[i]];
-                lt.Add(item);
+                T item = collection[indexes[i]];
+                result.Add(item);
             }
 
-            return lt;
+            return result;
         }
     }
 }

@@ -11,9 +11,9 @@ namespace UniversalQuery.Framework
 {
     public static class MailImporter
     {
-        private const String packageDescription0 = "packageDescription.xml";
-        private const String packageDescription1 = "\\packageDescription.xml";
-        private const String packageDescription2 = "/packageDescription.xml";
+        private const String PackageDescriptionName = "packageDescription.xml";
+        private const String PackageDescriptionAfterBackslash = "\\packageDescription.xml";
+        private const String PackageDescriptionAfterSlash = "/packageDescription.xml";
 
         /// <summary>
         /// Returns false instead of throwing. Entries added to files before the failure stay there.
@@ -32,18 +32,18 @@ namespace UniversalQuery.Framework
             }
         }
 
-        private static readonly Logger Log = (Logger)LogManager.GetCurrentClassLogger();
+        private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 
         public static void Convert(Stream mailZip, IDictionary<String, Byte[]> files)
         {
             var source = new Dictionary<String, Func<Byte[]>>(ZipHelper.Unzip(mailZip), StringComparer.InvariantCultureIgnoreCase);
             // Keys ignore case, so two names that differ only in case collide and Add throws.
             var claimToConvert = new Dictionary<String, IDictionary<String, Func<Byte[]>>>(StringComparer.InvariantCultureIgnoreCase);
-            var inputDBFFileAsIs = new Dictionary<String, Func<Byte[]>>(StringComparer.InvariantCultureIgnoreCase);
-            var inputZipFileAsIs = new Dictionary<String, Func<Byte[]>>(StringComparer.InvariantCultureIgnoreCase);
+            var claimZipFilesAsIs = new Dictionary<String, Func<Byte[]>>(StringComparer.InvariantCultureIgnoreCase);
+            var listFilesToZip = new Dictionary<String, Func<Byte[]>>(StringComparer.InvariantCultureIgnoreCase);
             // Arguments go by position. The third dictionary receives claim archives, and the
             // fourth receives DBF/XLSX lists, which are the ones wrapped into a new archive below.
-            Convert(source, claimToConvert, inputDBFFileAsIs, inputZipFileAsIs);
+            Convert(source, claimToConvert, claimZipFilesAsIs, listFilesToZip);
             // Running total of all output bytes, checked before each entry is stored, so the entry
             // that crosses the limit is never added. Claims count their zipped size, and lists
             // count their size before zipping.
@@ -57,13 +57,13 @@ namespace UniversalQuery.Framework
                     ZipHelper.ThrowZipBomb(zipSize += temp.Length);
                     files.Add(claim.Key, temp);
                 }
-            foreach (var directFile in inputDBFFileAsIs)
+            foreach (var directFile in claimZipFilesAsIs)
             {
                 temp = directFile.Value();
                 ZipHelper.ThrowZipBomb(zipSize += temp.Length);
                 files.Add(directFile.Key, temp);
             }
-            foreach (var directFile in inputZipFileAsIs)
+            foreach (var directFile in listFilesToZip)
             {
                 temp = directFile.Value();
                 ZipHelper.ThrowZipBomb(zipSize += temp.Length);
@@ -82,16 +82,16 @@ namespace UniversalQuery.Framework
             // SingleOrDefault throws if more than one file name matches the extractor. With
             // exactly one match, the whole input becomes a single claim and no package description
             // is read.
-            var reuslt = input.Select(e =>
+            var claimMatch = input.Select(e =>
             {
                 return RegexHelper.Claim.ClaimRegexExtractor.Match(e.Key);
             }).SingleOrDefault(m => m.Success);
 
-            if (reuslt != null)
+            if (claimMatch != null)
             {
                 // The matched text must be at least 93 characters long; characters 15 to 92 form
                 // the archive name.
-                var zipFilename = reuslt.Value.Substring(15, 78)+".zip";
+                var zipFilename = claimMatch.Value.Substring(15, 78)+".zip";
                 claimFiles.Add(zipFilename, input);
                 return;
             }                          
@@ -103,8 +103,8 @@ namespace UniversalQuery.Framework
             {
                 claimZipFiles.Add(e.n, e.e.Value);
             }
-            var list1 = list.Where(e => IsMatch(e.n));
-            foreach (var e in list1)
+            var listFiles = list.Where(e => IsMatch(e.n));
+            foreach (var e in listFiles)
             {
                 listDbfFiles.Add(e.n, e.e.Value);
             }
@@ -114,8 +114,8 @@ namespace UniversalQuery.Framework
                 var packageDescriptionFile = node.Key;
                 // Accepts the description at the root or under any folder, with either separator,
                 // ignoring case.
-                if (packageDescriptionFile.Equals(packageDescription0, StringComparison.InvariantCultureIgnoreCase) || packageDescriptionFile.EndsWith(packageDescription1, StringComparison.InvariantCultureIgnoreCase)
-                    || packageDescriptionFile.EndsWith(packageDescription2, StringComparison.InvariantCultureIgnoreCase))
+                if (packageDescriptionFile.Equals(PackageDescriptionName, StringComparison.InvariantCultureIgnoreCase) || packageDescriptionFile.EndsWith(PackageDescriptionAfterBackslash, StringComparison.InvariantCultureIgnoreCase)
+                    || packageDescriptionFile.EndsWith(PackageDescriptionAfterSlash, StringComparison.InvariantCultureIgnoreCase))
                 {
                     // The signature sits beside it, with xml replaced by sign. Descriptions
                     // without a signature are skipped.
@@ -123,14 +123,14 @@ namespace UniversalQuery.Framework
                     if (input.ContainsKey(packageDescriptionSignFile))
                     {
                         Log.Trace("Find file: " + packageDescriptionFile + " and " + packageDescriptionSignFile);
-                        var index = packageDescriptionFile.Length - packageDescription0.Length;                        
+                        var index = packageDescriptionFile.Length - PackageDescriptionName.Length;                        
                         var requestFolder = index == 0 ? String.Empty : packageDescriptionFile.Substring(0, index);
 
                         var packageDescriptionItem = new XmlDocument();
                         // With no resolver, external DTDs and entities are not fetched.
                         packageDescriptionItem.XmlResolver = null;
-                        using (var t = new MemoryStream(node.Value()))
-                            packageDescriptionItem.Load(t);
+                        using (var stream = new MemoryStream(node.Value()))
+                            packageDescriptionItem.Load(stream);
                         var claimFilenameNode = packageDescriptionItem.SelectSingleNode("/пакет/документ[@типДокумента='описаниеПисьма' and @типСодержимого='xml']/содержимое/@имяФайла");
                         if (claimFilenameNode != null)
                         {
@@ -143,8 +143,8 @@ namespace UniversalQuery.Framework
                                 Log.Trace("Find file: " + claimFilename);
                                 var xmlClaim = new XmlDocument();
                                 xmlClaim.XmlResolver = null;
-                                using (var t = new MemoryStream(claimContent()))
-                                    xmlClaim.Load(t);
+                                using (var stream = new MemoryStream(claimContent()))
+                                    xmlClaim.Load(stream);
 
                                 // Every attachment must have both child elements, otherwise
                                 // InnerText on null throws.
@@ -169,18 +169,18 @@ namespace UniversalQuery.Framework
                                     var guid = filteredBySig.name.Substring(64, 14);
                                     var zipFilename = filteredBySig.name.Substring(0, filteredBySig.name.Length - 3) + "zip";
 
-                                    var zipUnsotDictionary = new Dictionary<String, Func<Byte[]>>();
+                                    var zipUnsortedDictionary = new Dictionary<String, Func<Byte[]>>();
                                     // Every attachment goes in with its signature, not only the
                                     // claim. A missing document id or a missing file throws.
                                     foreach (var item in items)//формируей письмо
                                     {
-                                        var t = FindDocument(packageDescriptionItem, item.id);//Опись пакета по id
-                                        var claimPart = input[requestFolder + t.SelectSingleNode("содержимое/@имяФайла").InnerText];
-                                        var claimSigPart = input[requestFolder + t.SelectSingleNode("подпись/@имяФайла").InnerText];
-                                        zipUnsotDictionary.Add(String.Format("{0}\\{1}", guid, item.name), claimPart);
-                                        zipUnsotDictionary.Add(String.Format("{0}\\{1}.sign", guid, item.name), claimSigPart);
+                                        var document = FindDocument(packageDescriptionItem, item.id);//Опись пакета по id
+                                        var claimPart = input[requestFolder + document.SelectSingleNode("содержимое/@имяФайла").InnerText];
+                                        var claimSigPart = input[requestFolder + document.SelectSingleNode("подпись/@имяФайла").InnerText];
+                                        zipUnsortedDictionary.Add(String.Format("{0}\\{1}", guid, item.name), claimPart);
+                                        zipUnsortedDictionary.Add(String.Format("{0}\\{1}.sign", guid, item.name), claimSigPart);
                                     }
-                                    claimFiles.Add(zipFilename, zipUnsotDictionary);
+                                    claimFiles.Add(zipFilename, zipUnsortedDictionary);
                                 }
                                 else
                                 {
@@ -189,16 +189,16 @@ namespace UniversalQuery.Framework
                                     var claimLoad = items.Where(e => RegexHelper.Claim.ClaimRegexZIP.IsMatch(e.name));
                                     foreach (var item in claimLoad)
                                     {
-                                        var t = FindDocument(packageDescriptionItem, item.id);//Опись пакета по id
-                                        var claimPart = input[requestFolder + t.SelectSingleNode("содержимое/@имяФайла").InnerText];
+                                        var document = FindDocument(packageDescriptionItem, item.id);//Опись пакета по id
+                                        var claimPart = input[requestFolder + document.SelectSingleNode("содержимое/@имяФайла").InnerText];
                                         claimZipFiles.Add(item.name, claimPart);
                                     }
 
                                     var listItems = items.Where(e => IsMatch(e.name));
                                     foreach (var item in listItems)
                                     {
-                                        var t = FindDocument(packageDescriptionItem, item.id);//Опись пакета по id
-                                        var claimPart = input[requestFolder + t.SelectSingleNode("содержимое/@имяФайла").InnerText];
+                                        var document = FindDocument(packageDescriptionItem, item.id);//Опись пакета по id
+                                        var claimPart = input[requestFolder + document.SelectSingleNode("содержимое/@имяФайла").InnerText];
                                         listDbfFiles.Add(item.name, claimPart);
                                     }
                                 }
@@ -209,9 +209,9 @@ namespace UniversalQuery.Framework
             }
         }
 
-        private static Boolean IsMatch(String e)
+        private static Boolean IsMatch(String fileName)
         {
-            return RegexHelper.DbfList.ListRegexExtractor.IsMatch(e) || RegexHelper.XlsxList.ListRegexExtractor.IsMatch(e);
+            return RegexHelper.DbfList.ListRegexExtractor.IsMatch(fileName) || RegexHelper.XlsxList.ListRegexExtractor.IsMatch(fileName);
         }
 
         private static XmlNode FindDocument(XmlDocument package, String id)
