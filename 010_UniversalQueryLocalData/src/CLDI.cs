@@ -23,9 +23,9 @@ namespace UniversalQuery.LocalData
         /// <summary>
         /// Replaces the whole container, dropping any lists set before.
         /// </summary>
-        public SchemeSource Set(CLDI d)
+        public SchemeSource Set(CLDI cldi)
         {
-            CLDI = d;
+            CLDI = cldi;
             return this;
         }
 

@@ -65,9 +65,9 @@ namespace UniversalQuery.LocalData
       this._log = log;
       // Every builder instance gets its own fresh part builders. They are created in dictionary
       // enumeration order, which is not a documented order.
-      var array = PartLocalBuilders;
-      _sources = new List<IPartLocalBuilder>(array.Count);
-      foreach(var objectActivator in array.Values)
+      var builders = PartLocalBuilders;
+      _sources = new List<IPartLocalBuilder>(builders.Count);
+      foreach(var objectActivator in builders.Values)
       {
         var source = (IPartLocalBuilder)objectActivator.Invoke(this);
         this._sources.Add(source);
@@ -142,7 +142,7 @@ namespace UniversalQuery.LocalData
       }
       if(!File.Exists(zipFile))
       {
-        this._log.Warn("[LocalDataSourceBuilder] Not found source file: " + zipFile);
+        this._log.Warn(CurrentClassName + "Not found source file: " + zipFile);
         return false;
       }
       // File.Copy without overwrite throws when the target exists, so an old target must be
@@ -155,7 +155,7 @@ namespace UniversalQuery.LocalData
         }
         catch(Exception exception)
         {
-          this._log.Warn(exception, "[LocalDataSourceBuilder] Failed to delete file: " + targetZipFile);
+          this._log.Warn(exception, CurrentClassName + "Failed to delete file: " + targetZipFile);
           return false;
         }
       }
@@ -163,9 +163,9 @@ namespace UniversalQuery.LocalData
       {
         File.Copy(zipFile, targetZipFile);
       }
-      catch(Exception exception2)
+      catch(Exception exception)
       {
-        this._log.Warn(exception2, "[LocalDataSourceBuilder] Failed to copy file: " + zipFile + " to " + targetZipFile);
+        this._log.Warn(exception, CurrentClassName + "Failed to copy file: " + zipFile + " to " + targetZipFile);
         return false;
       }
       var inPath = LocalDataSourceRegistry.DataSourceDirectoryName;
@@ -208,9 +208,9 @@ namespace UniversalQuery.LocalData
           zip.CommitUpdate();
         }
       }
-      catch(Exception exception3)
+      catch(Exception exception)
       {
-        this._log.Warn(exception3, "[LocalDataSourceBuilder] Failed to path file: " + zipFile + " to " + targetZipFile);
+        this._log.Warn(exception, CurrentClassName + "Failed to path file: " + zipFile + " to " + targetZipFile);
         return false;
       }
       return true;

@@ -111,9 +111,9 @@ namespace UniversalQuery.LocalData
     /// Gets or creates each type in array order and initializes it. A source that was already
     /// cached is initialized again.
     /// </summary>
-    public void Initialize(Type[] array)
+    public void Initialize(Type[] types)
     {
-      foreach(var type in array)
+      foreach(var type in types)
       {
         var data = this.Get(type);
         data.Initialize();
@@ -142,8 +142,8 @@ namespace UniversalQuery.LocalData
         ObjectActivator objectActivator = null;
         foreach(var keyValuePair in dictionary)
         {
-          var type2 = keyValuePair.Key;
-          if(!type.IsAssignableFrom(type2))
+          var candidate = keyValuePair.Key;
+          if(!type.IsAssignableFrom(candidate))
           {
             continue;
           }
