@@ -109,7 +109,6 @@ namespace UniversalQuery.LocalData
         /// </summary>
         private static void InitializeWithoutLock()
         {
-            var log = LogManager.GetCurrentClassLogger();
             var folder = LocalDataSourceRegistry.DataSourceDirectory;
             var dataSource = CsvDataSourceBuilder.Instance;
             // Throws ApplicationException if any of the three files is missing, before anything is
@@ -348,9 +347,9 @@ namespace UniversalQuery.LocalData
             var districtCode = int.Parse(district);
             var dict = GetRaionListByRegionAndDistrict();
             if (!dict.ContainsKey(regionCode)) return m_emptyRaionList;
-            var dict2 = dict[regionCode];
-            if (!dict2.ContainsKey(districtCode)) return m_emptyRaionList;
-            return dict2[districtCode]; //дополнительная копия не создается
+            var raionsByDistrict = dict[regionCode];
+            if (!raionsByDistrict.ContainsKey(districtCode)) return m_emptyRaionList;
+            return raionsByDistrict[districtCode]; //дополнительная копия не создается
         }
 
 
