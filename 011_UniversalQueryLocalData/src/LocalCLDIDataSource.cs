@@ -400,9 +400,9 @@ namespace UniversalQuery.LocalData
                 // Deletes all three files first. A file that is not rewritten afterwards stays
                 // missing, and Initialize then refuses to load.
                 Truncate(folder);
-                Receate(folder, dataSource, cldi.Regions);
-                Receate(folder, dataSource, cldi.Districts);
-                Receate(folder, dataSource, cldi.Raions);
+                Recreate(folder, dataSource, cldi.Regions);
+                Recreate(folder, dataSource, cldi.Districts);
+                Recreate(folder, dataSource, cldi.Raions);
                 _regionList = null;
                 _districtDict = null;
                 _raionsByRegions = null;
@@ -428,7 +428,7 @@ namespace UniversalQuery.LocalData
         /// Writes codes without leading zeros ("07" -&gt; "7"); reading pads them back. The changed
         /// code and trimmed name are stored back into the caller's objects.
         /// </summary>
-        private static void Receate(string folder, ICsvDataSourceBuilder dataSource, IList<CLDIRegion> regions)
+        private static void Recreate(string folder, ICsvDataSourceBuilder dataSource, IList<CLDIRegion> regions)
         {
             using (StreamWriter writer = new StreamWriter(Path.Combine(folder, RegionFile))) {
                 CsvWriter csv = dataSource.CreateWriter(writer);
@@ -444,7 +444,7 @@ namespace UniversalQuery.LocalData
         }
 
 
-        private static void Receate(string folder, ICsvDataSourceBuilder dataSource, IList<CLDIDistrict> districts)
+        private static void Recreate(string folder, ICsvDataSourceBuilder dataSource, IList<CLDIDistrict> districts)
         {
             using (StreamWriter writer = new StreamWriter(Path.Combine(folder, DistrictFile))) {
                 CsvWriter csv = dataSource.CreateWriter(writer);
@@ -461,7 +461,7 @@ namespace UniversalQuery.LocalData
         }
 
 
-        private static void Receate(string folder, ICsvDataSourceBuilder dataSource, IList<CLDIRaion> raions)
+        private static void Recreate(string folder, ICsvDataSourceBuilder dataSource, IList<CLDIRaion> raions)
         {
             using (StreamWriter writer = new StreamWriter(Path.Combine(folder, RaionFile))) {
                 CsvWriter csv = dataSource.CreateWriter(writer);

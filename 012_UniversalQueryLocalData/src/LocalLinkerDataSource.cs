@@ -183,7 +183,7 @@ namespace UniversalQuery.LocalData {
         Truncate(folder);
 
         // 2. Вновь создаём файлы
-        Receate(folder, dataSource, dt);
+        Recreate(folder, dataSource, dt);
 
         // Cleared after writing, so the next GetAppInfo loads the new record instead of the cached
         // old one.
@@ -203,7 +203,7 @@ namespace UniversalQuery.LocalData {
       }
     }
 
-    private static void Receate(string folder, ICsvDataSourceBuilder dataSource, DateTime dt)
+    private static void Recreate(string folder, ICsvDataSourceBuilder dataSource, DateTime dt)
     {
       // 'app.csv': пишем версию + метка сборки
       var versionBlock = AssemblyLinker.GetVersionBlock();
