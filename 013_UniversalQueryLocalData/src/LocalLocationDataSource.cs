@@ -84,23 +84,23 @@ namespace UniversalQuery.LocalData
             }
             catch (Exception ex)
             {
-              log.Warn(ex, "[LocalLocationDataSource] Failed to parsed location item");                
+              log.Warn(ex, CurrentClassName + "Failed to parsed location item");                
               continue;
             }
             // Rows whose index is not six digits are dropped without a log entry.
             if (!INDEX.IsMatch(index)) 
               continue;
-            var dict = localIndex.FirstOrDefault(p => p.Key.Equals(index));
+            var entry = localIndex.FirstOrDefault(p => p.Key.Equals(index));
             Dictionary<int, ReRaItem> internalIndex;
             // A default pair has a null key, which marks "not found" here because stored keys are
             // never null.
-            if (dict.Equals(new KeyValuePair<string, Dictionary<int, ReRaItem>>()))
+            if (entry.Equals(new KeyValuePair<string, Dictionary<int, ReRaItem>>()))
             {
               internalIndex = new Dictionary<int, ReRaItem>();
               localIndex.Add(index, internalIndex);
             }
             else
-              internalIndex = dict.Value;
+              internalIndex = entry.Value;
 
             // Bumps the count until it is a free key, so equal counts for one index never make Add
             // throw. Example: two rows with count 5 get keys 5 and 6, and the row read later (by
@@ -157,7 +157,7 @@ namespace UniversalQuery.LocalData
       // A null or empty value skips the check and the warning, finds no key, and gives null.
       if (!string.IsNullOrEmpty(index) && !INDEX.IsMatch(index))
       {
-        _log.Warn("[LocalLocationDataSource] Значение: {0} не может быть почтовым индексом", index);
+        _log.Warn(CurrentClassName + "Значение: {0} не может быть почтовым индексом", index);
         return null;
       }
 
@@ -166,11 +166,11 @@ namespace UniversalQuery.LocalData
         return null;
       
       // The highest count key wins, including keys raised by the bumping above.
-      var orderByDescendingFirst = result.Value.OrderByDescending(p => p.Key).FirstOrDefault();
-      if (orderByDescendingFirst.Equals(new KeyValuePair<int, ReRaItem>()))
+      var highest = result.Value.OrderByDescending(p => p.Key).FirstOrDefault();
+      if (highest.Equals(new KeyValuePair<int, ReRaItem>()))
         return null;
 
-      return orderByDescendingFirst.Value;
+      return highest.Value;
     }
 
     private void Dispose(bool disposing)
