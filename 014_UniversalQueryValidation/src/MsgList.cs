@@ -161,14 +161,14 @@ namespace UniversalQuery.Validation
         /// <returns></returns>
         public XmlDocument GetXDoc()
         {
-            var sz = new XmlSerializer(typeof(MsgList));
+            var serializer = new XmlSerializer(typeof(MsgList));
 
             XmlDocument xdoc = new XmlDocument();
             // The writer must be disposed before the document is returned; until then the appended
             // nodes may be incomplete.
             using (var writer = xdoc.CreateNavigator().AppendChild())
             {
-                sz.Serialize(writer, this);
+                serializer.Serialize(writer, this);
             }
 
             return xdoc;
@@ -192,10 +192,10 @@ namespace UniversalQuery.Validation
             XslCompiledTransform xslt = new XslCompiledTransform();
             // The name must match the embedded resource name. The stylesheet is loaded and
             // compiled again on every call.
-            using (var s = ResourceLoader.GetLoader<MsgList>().LoadAsStream(@"UniversalQuery.Validation.Resources.Errors.xslt"))
-            using (var tr = XmlReader.Create(s))
+            using (var stylesheet = ResourceLoader.GetLoader<MsgList>().LoadAsStream(@"UniversalQuery.Validation.Resources.Errors.xslt"))
+            using (var stylesheetReader = XmlReader.Create(stylesheet))
             {
-                xslt.Load(tr);
+                xslt.Load(stylesheetReader);
             }
 
             using (XmlNodeReader xr = new XmlNodeReader(xdoc))

@@ -102,7 +102,7 @@ namespace UniversalQuery.Validation
         SimplBlock4 = 204000,
         #endregion
 
-        #region ZipВалидация
+        #region ZipValidation
         [System.ComponentModel.DataAnnotations.Display(Description = "Открытие ZIP архива")]
         OpenZipFile = 32,
         [System.ComponentModel.DataAnnotations.Display(Description = "")]
