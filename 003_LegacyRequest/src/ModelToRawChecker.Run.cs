@@ -102,31 +102,31 @@ namespace Legacy.Request
                                     result.Citizenship_Claimer_Type = RequestModelCheckerConst.CitizenshipType_IsNotCitizen;//гражданство
                                 else
                                 {
-                                    Citizenship sc;
+                                    Citizenship citizenship;
                                     RouteEnter(p=>p.model.MainPerson.SelectedFirstCitizenship, null);
 
-                                    bool wascit = false;
+                                    bool hasFirstCitizenship = false;
 
-                                    // sc is assigned inside the IsValid call, so the value that
+                                    // citizenship is assigned inside the IsValid call, so the value that
                                     // was checked is the one whose name is written.
-                                    if (IsValid(sc = model.MainPerson.SelectedFirstCitizenship))
+                                    if (IsValid(citizenship = model.MainPerson.SelectedFirstCitizenship))
                                     {
-                                        result.Citizenship_Claimer_First = sc.Name;
-                                        wascit = true;
+                                        result.Citizenship_Claimer_First = citizenship.Name;
+                                        hasFirstCitizenship = true;
                                     }
                                     
                                     // The second citizenship is considered only after the first
                                     // has passed IsValid. It is written when set and not
                                     // Citizenship.None, with no check of its own.
-                                    if (wascit)
+                                    if (hasFirstCitizenship)
                                     {
                                         // No route is entered for the second citizenship, so it
                                         // stays under the first citizenship's path.
                                         RouteEnter(p=>p.model.MainPerson.SelectedFirstCitizenship, null);
 
-                                        if ((sc = model.MainPerson.SelectedSecondCitizenship) != null && !Citizenship.None.Equals(sc))
+                                        if ((citizenship = model.MainPerson.SelectedSecondCitizenship) != null && !Citizenship.None.Equals(citizenship))
                                         {
-                                            result.Citizenship_Claimer_Second = sc.Name;
+                                            result.Citizenship_Claimer_Second = citizenship.Name;
                                         }
                                     }
                                 }
