@@ -142,9 +142,9 @@ namespace Legacy.Request.Domain.Entities
             {
                 regions = registry.Get<ILocalCLDIDataSource>().GetRegions();
             }
-            foreach (var r in regions)
+            foreach (var region in regions)
             {
-                _regions.Add(r);
+                _regions.Add(region);
             }
             // The Empty entry is put at the head only when the source returned regions. An empty
             // source leaves the list empty.
@@ -166,9 +166,9 @@ namespace Legacy.Request.Domain.Entities
             {
                 districts = registry.Get<ILocalCLDIDataSource>().GetDistricts(_selectedRegion);
             }
-            foreach (var d in districts)
+            foreach (var district in districts)
             {
-                _districts.Add(d);
+                _districts.Add(district);
             }
 
             // The "none" entry is the only item when the region has no districts, and the last
@@ -192,9 +192,9 @@ namespace Legacy.Request.Domain.Entities
             {
                 raions = registry.Get<ILocalCLDIDataSource>().GetRaions(_selectedRegion);
             }
-            foreach (var r in raions)
+            foreach (var raion in raions)
             {
-                _raions.Add(r);
+                _raions.Add(raion);
             }
             // Unlike districts, the "none" raion is added only when the region has no raions.
             if (!_raions.Any())
@@ -214,9 +214,9 @@ namespace Legacy.Request.Domain.Entities
             {
                 raions = registry.Get<ILocalCLDIDataSource>().GetRaions(_selectedDistrict);
             }
-            foreach (var r in raions)
+            foreach (var raion in raions)
             {
-                _raions.Add(r);
+                _raions.Add(raion);
             }
             // A district without raions falls back to the raions of the selected region.
             if (!_raions.Any())

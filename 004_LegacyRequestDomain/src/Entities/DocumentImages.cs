@@ -156,8 +156,8 @@ namespace Legacy.Request.Domain.Entities
         {
             // Each attachment is cleared before the collection is emptied. Emptying raises a reset
             // on ImageCollection.
-            foreach (var ic in _imageCollection)
-                ic.Clear();
+            foreach (var attachment in _imageCollection)
+                attachment.Clear();
             _imageCollection.Clear(); 
             // Set through the field, so no Image notification is raised. Sign, P7s, Code, Name and
             // Mask keep their values.

@@ -457,11 +457,11 @@ namespace Legacy.Request.Domain.Entities
           // House, building and flat follow only when HideEnd is false.
           if (_hideEnd == false)
           {
-            var n = new StringBuilder(end);
-            StringBuilderExtention.StringAppend(n, _houseEnitity, "д ", null);
-            StringBuilderExtention.StringAppend(n, _buildingEnitity, "стр ", null);
-            StringBuilderExtention.StringAppend(n, _appartmentsEnitity, "кв ", null);
-            end = n.ToString();
+            var builder = new StringBuilder(end);
+            StringBuilderExtention.StringAppend(builder, _houseEnitity, "д ", null);
+            StringBuilderExtention.StringAppend(builder, _buildingEnitity, "стр ", null);
+            StringBuilderExtention.StringAppend(builder, _appartmentsEnitity, "кв ", null);
+            end = builder.ToString();
           }
         }
       }

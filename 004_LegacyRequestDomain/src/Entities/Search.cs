@@ -92,8 +92,8 @@ namespace Legacy.Request.Domain.Entities
 			{
 				using (var registry = new LocalDataSourceRegistry(Log))
 				{
-					var localLocalKLADRDataSource = registry.Get<ILocalKLADRDataSource>();
-					return localLocalKLADRDataSource.Exists();
+					var kladrDataSource = registry.Get<ILocalKLADRDataSource>();
+					return kladrDataSource.Exists();
 				}
 			});
 			// Help starts visible because the collection starts empty.
@@ -263,8 +263,8 @@ namespace Legacy.Request.Domain.Entities
 			IEnumerable<AddressPartIndexSearch> select;
 			using (var registry = new LocalDataSourceRegistry(Log))
 			{
-				var localLocalKLADRDataSource = registry.Get<ILocalKLADRDataSource>();
-				select = localLocalKLADRDataSource.Search(value);
+				var kladrDataSource = registry.Get<ILocalKLADRDataSource>();
+				select = kladrDataSource.Search(value);
 			}
 			var observable = new ObservableCollection<SearchAddressPart>();
 			// i is incremented before the check, so at most MaxItemsInList() rows are added. The

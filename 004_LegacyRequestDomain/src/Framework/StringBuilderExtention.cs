@@ -20,9 +20,9 @@ namespace Legacy.Request.Domain.Framework
         }
 
         /// <summary>
-        /// Only values flagged as manually entered are appended, prefixed by appenedName.
+        /// Only values flagged as manually entered are appended, prefixed by appendName.
         /// </summary>
-        public static void StringAppend(this StringBuilder sb, INoneOrManually entity, string appenedName = "", string defaultName = null)
+        public static void StringAppend(this StringBuilder sb, INoneOrManually entity, string appendName = "", string defaultName = null)
         {
             if (entity == null)
             {
@@ -36,7 +36,7 @@ namespace Legacy.Request.Domain.Framework
             {
                 return;
             }
-            sb.StringAppend(appenedName + entity.StringValue, defaultName);
+            sb.StringAppend(appendName + entity.StringValue, defaultName);
         }
 
         public static void StringAppend(this StringBuilder sb, string entityName, string defaultName = null)
