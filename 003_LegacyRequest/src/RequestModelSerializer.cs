@@ -195,13 +195,13 @@ namespace Legacy.Request
 		{
 			model = new RequestModel();
 			var lowerfileName = requestModelFileName.ToLower();
-			var m = m_fileNameRegex.Match(lowerfileName);
-			if (!m.Success) {
+			var match = m_fileNameRegex.Match(lowerfileName);
+			if (!match.Success) {
 				var message = string.Format(FileShouldBeNamedDifferently, requestModelFileName, Consts.FileNameRegexPattern);
 				_list.Add(SectionEnum.Archive, message, MsgType.Error);
 				return;
 			}
-			_folderName = m.Groups["snils"].Value;
+			_folderName = match.Groups["snils"].Value;
 			// The entries count as nested only when some key starts with the snils folder plus a
 			// backslash, which is the form PackFromXml builds. All later lookups
 			// then carry that prefix.
