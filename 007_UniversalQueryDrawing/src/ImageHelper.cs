@@ -46,10 +46,10 @@ namespace UniversalQuery.Drawing
             var bm = System.Text.Encoding.ASCII.GetBytes("BM");
             var gif = System.Text.Encoding.ASCII.GetBytes("GIF");
             var png = new byte[] { 137, 80, 78, 71 };     
-            var tif1 = new byte[] { 73, 73, 42 };       
-            var tif2 = new byte[] { 77, 77, 0, 42 };        
-            var jpg1 = new byte[] { 255, 216, 255, 224 };
-            var jpg2 = new byte[] { 255, 216, 255, 225 };
+            var tiffLittleEndian = new byte[] { 73, 73, 42 };       
+            var tiffBigEndian = new byte[] { 77, 77, 0, 42 };        
+            var jpegJfif = new byte[] { 255, 216, 255, 224 };
+            var jpegExif = new byte[] { 255, 216, 255, 225 };
 
             // Take yields fewer bytes from a short buffer, so a too-short or empty buffer fails
             // every check and returns "bin".
@@ -62,17 +62,17 @@ namespace UniversalQuery.Drawing
             if (png.SequenceEqual(buffer.Take(png.Length)))
                 return "png";
 
-            if (tif1.SequenceEqual(buffer.Take(tif1.Length)))
+            if (tiffLittleEndian.SequenceEqual(buffer.Take(tiffLittleEndian.Length)))
                 return "tiff";
 
-            if (tif2.SequenceEqual(buffer.Take(tif2.Length)))
+            if (tiffBigEndian.SequenceEqual(buffer.Take(tiffBigEndian.Length)))
                 return "tiff";
 
             // Unlike IsJpegImage, the fourth byte must also be 224 or 225.
-            if (jpg1.SequenceEqual(buffer.Take(jpg1.Length)))
+            if (jpegJfif.SequenceEqual(buffer.Take(jpegJfif.Length)))
                 return "jpg";
 
-            if (jpg2.SequenceEqual(buffer.Take(jpg2.Length)))
+            if (jpegExif.SequenceEqual(buffer.Take(jpegExif.Length)))
                 return "jpg";
 
             return "bin";
