@@ -73,20 +73,20 @@ namespace UniversalQuery.Framework
             }
             else if (obj is byte[])
             {
-                var by = (byte[])obj;
-                if (by.Length > 4096)
+                var bytes = (byte[])obj;
+                if (bytes.Length > 4096)
                 {
                     var arr = new byte[4096];
-                    Array.Copy(by, arr, 4096);
+                    Array.Copy(bytes, arr, 4096);
                     // A truncated array keeps 4096 bytes, with the last three set to '.' as a cut
                     // marker.
                     arr[4095] = arr[4094] = arr[4093] = (byte)'.';
-                    by = arr;
+                    bytes = arr;
                 }
 
                 // Newtonsoft writes byte[] as a base64 string: 4096 bytes become 5464 characters,
                 // which the limit below cuts again.
-                str = JsonConvert.SerializeObject(by);
+                str = JsonConvert.SerializeObject(bytes);
             }
             else
             {
