@@ -59,21 +59,21 @@ namespace UniversalQuery.LocalData.Entities.Address
         /// </summary>
         public override string ToString()
         {
-            var b = new StringBuilder();
+            var builder = new StringBuilder();
             if (!string.IsNullOrEmpty(PostalCode))
             {
-                b.Append(PostalCode);
+                builder.Append(PostalCode);
             }
             foreach (var part in AddressPart)
             {
                 // Stops a leading comma when the postal code is empty.
-                if (b.Length > 0)
+                if (builder.Length > 0)
                 {
-                    b.Append(", ");
+                    builder.Append(", ");
                 }
-                b.Append(string.Format("{0} {1}", part.Reduction, part.Name));
+                builder.Append(string.Format("{0} {1}", part.Reduction, part.Name));
             }
-            return b.ToString();
+            return builder.ToString();
         }
     }
 
